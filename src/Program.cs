@@ -81,6 +81,7 @@ namespace LRDisplay
                         ScreenSaverForm firstForm = new ScreenSaverForm(previewWndHandle, picInfo);
                         firstForm.Show();
                         theseScreens.Add(firstForm);
+                        new changeController(ref theseScreens, ref thesePicturesToShow);
                         Application.Run(firstForm);
                     }
                 } else if (firstArg == "/s") {                                  // run the screen saver

@@ -19,13 +19,13 @@ namespace LRDisplay
             // form a filename for the log in the user configuration directory
             StringBuilder logFilename = new StringBuilder();
             // The config path ends in a version folder; the loop below strips characters back to
-            // the last backslash so the log sits one folder up.
-            logFilename.Append(appConfig.FilePath.ToString().Replace("\\user.config", ""));
+            // the last directory separator so the log sits one folder up.
+            logFilename.Append(appConfig.FilePath.ToString().Replace(Path.DirectorySeparatorChar + "user.config", ""));
 
-            // Find the "\" of the end of the path
+            // Find the directory separator of the end of the path
             for (int pathPointer = logFilename.Length - 1; pathPointer > 0; pathPointer -= 1)
             {
-                if (logFilename[pathPointer].ToString() == "\\") { break; }
+                if (logFilename[pathPointer] == Path.DirectorySeparatorChar) { break; }
                 logFilename.Remove(logFilename.Length - 1, 1);
             }
 

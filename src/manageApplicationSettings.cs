@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using System.Data.SQLite;
 using System.Data.Common;
 using System.Management;
-using GCS.Security;
+using RALVORIA.Security;
 
 
 namespace LRDisplay

@@ -453,6 +453,7 @@ namespace LRDisplay
         {
             try {
                 catalogData.TableName = "backupPictureList";
+                Directory.CreateDirectory(Path.GetDirectoryName(this.backupFile));
                 catalogData.WriteXml(this.backupFile, XmlWriteMode.WriteSchema);
                 Settings.Default.StandbyCatalogAvailable = true;
             }
@@ -571,7 +572,7 @@ namespace LRDisplay
                 try
                 {
                     magickImage = new MagickImage(previewFile.GetJPG(this.lrcatFile.FullName));
-                    magickImage.AddProfile(ImageMagick.ColorProfile.SRGB);
+                    magickImage.SetProfile(ImageMagick.ColorProfiles.SRGB);
                     try
                     {
                         // The orientation code decides which rotation or mirror turns the preview

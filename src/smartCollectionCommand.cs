@@ -265,6 +265,11 @@ namespace LRDisplay
                                 whereState stepState = new whereState();
                                 smartClauseSQL.Add(stepState.buildState(workingCriterion));
                             }
+                            else if (workingCriterion.criteria == "metadataStatus")
+                            {
+                                whereMetadataStatus stepMetadataStatus = new whereMetadataStatus();
+                                smartClauseSQL.Add(stepMetadataStatus.buildMetadataStatus(workingCriterion));
+                            }
                             else if (workingCriterion.criteria == "country")
                             {
                                 whereCountry stepCountry = new whereCountry();

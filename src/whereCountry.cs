@@ -3,7 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Data.SQLite;
 using System.Data.SqlClient;
-using GCSSecurity;
+using RALVORIA.Security;
 using log4net;
 using ImageMagick;
 using System.Drawing.Imaging;
