@@ -243,7 +243,10 @@ namespace LRDisplay
                 if (control is CheckBox)
                     ((CheckBox)control).CheckedChanged += settingChanged;
                 else if (control is ComboBox)
+                {
+                    ((ComboBox)control).SelectedIndexChanged += settingChanged;
                     control.TextChanged += settingChanged;
+                }
                 else if (control is NumericUpDown)
                     ((NumericUpDown)control).ValueChanged += settingChanged;
                 else if (control is TextBox && control.Parent != registrationPage)
