@@ -235,6 +235,12 @@ namespace LRDisplay.Tests
             var trial = new trialManager();
             Assert.Equal(registrationStatus.Trial, trial.Registration);
             Assert.Equal(10, trial.TrialDaysLeft);
+            var crypto = new RALVORIA.Security.Crypto();
+            foreach (DateTime start in new[] { DateTime.Now.AddDays(-11), DateTime.Now.AddDays(2) })
+            {
+                Settings.Default.balloonFiller = crypto.Encrypt("10&" + start.ToString());
+                Assert.Equal(registrationStatus.Expired, new trialManager().Registration);
+            }
 
             Settings.Default.regName = "";
             Assert.False(trial.registerProgram("not a key", "A User", "1234", "1"));

@@ -22,7 +22,7 @@ Collections list pictures by their index in "pictures", in the order they are sh
 to "<Name> Previews.lrdata/<first character of id_global>/<first four>/<id_global>-1.lrprev".
 All values reach the SQL as parameters.
 """
-import json, os, sqlite3, sys, uuid
+import json, os, shutil, sqlite3, sys, uuid
 
 SCHEMA = os.path.join(os.path.dirname(os.path.abspath(__file__)), "schema.sql")
 TYPES = {"collection": "com.adobe.ag.library.collection",
@@ -120,7 +120,8 @@ def main(spec_file):
         spec = json.load(f)
     catalogue = os.path.abspath(spec["catalogue"])
     previews = catalogue[:-len(".lrcat")] + " Previews.lrdata"
-    os.makedirs(previews, exist_ok=True)
+    shutil.rmtree(previews, ignore_errors=True)
+    os.makedirs(previews)
     if os.path.exists(catalogue):
         os.remove(catalogue)
     db = sqlite3.connect(catalogue)

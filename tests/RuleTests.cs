@@ -1,0 +1,172 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using LRDisplay.Properties;
+using Xunit;
+
+namespace LRDisplay.Tests
+{
+    /// <summary>
+    /// The rules the jobs rest on: criteria parsing, the smart collection builders run against a
+    /// catalogue, the selected-pictures filters, shutter speeds, dates, numbers, titles, captions
+    /// and preview files.
+    /// </summary>
+    public class RuleTests
+    {
+        [Fact]
+        public void SmartCriteriaReadQuotesEscapesRangesAndCombine()
+        {
+            var criteria = new smartCriteria("s = { { criteria = \"caption\", operation = \"any\", value = \"it's \\\"big\\\"\", value2 = \"\", }, { criteria = \"rating\", operation = \"in\", value = 2, value2 = 4, }, combine = \"union\", }");
+            var read = new System.Collections.Generic.List<criterion>();
+            while (!criteria.endOfCriteria)
+            {
+                read.Add(criteria.nextCriterion());
+            }
+            Assert.Equal(new[] { "caption", "rating", "combine" }, read.Select(c => c.criteria));
+            // An escaped quote does not end the value; its escape mark stays in it.
+            Assert.Equal("it's \\\"big\\\"", read[0].value);
+            Assert.Equal(new[] { "in", "2", "4" }, new[] { read[1].operation, read[1].value, read[1].value2 });
+            Assert.Equal("union", read[2].value);
+        }
+
+        [Theory]
+        [InlineData("s = { { criteria = \"rating\", operation = \"<\", value = 3, value2 = 0, }, combine = \"intersect\", }", "Square")]
+        [InlineData("s = { { criteria = \"rating\", operation = \">=\", value = 3, value2 = 0, }, combine = \"exclude\", }", "Square")]
+        [InlineData("s = { { criteria = \"rating\", operation = \"==\", value = 5, value2 = 0, }, { criteria = \"rating\", operation = \"==\", value = 1, value2 = 0, }, combine = \"union\", }", "Fractal Square")]
+        [InlineData("s = { { criteria = \"camera\", operation = \"==\", value = \"Cam X\", value2 = \"\", }, { criteria = \"focalLength\", operation = \">\", value = 100, value2 = 0, }, combine = \"intersect\", }", "Fractal")]
+        [InlineData("s = { { criteria = \"captureTime\", operation = \"in\", value = \"2020-01-01\", value2 = \"2020-12-31\", }, combine = \"intersect\", }", "Gradient")]
+        [InlineData("s = { { criteria = \"city\", operation = \"==\", value = \"Paris\", value2 = \"\", }, combine = \"intersect\", }", "Square")]
+        [InlineData("s = { { criteria = \"country\", operation = \"!=\", value = \"France\", value2 = \"\", }, combine = \"intersect\", }", "Fractal Gradient")]
+        [InlineData("s = { { criteria = \"title\", operation = \"beginsWith\", value = \"Frac\", value2 = \"\", }, combine = \"intersect\", }", "Fractal")]
+        [InlineData("s = { { criteria = \"keywords\", operation = \"any\", value = \"boat\", value2 = \"\", }, combine = \"intersect\", }", "Fractal")]
+        [InlineData("s = { { criteria = \"keywords\", operation = \"empty\", value = \"\", value2 = \"\", }, combine = \"intersect\", }", "Square")]
+        [InlineData("s = { { criteria = \"metadataStatus\", operation = \"==\", value = \"upToDate\", value2 = \"\", }, combine = \"intersect\", }", "Fractal Gradient Square")]
+        public void SmartCollectionsSelectByTheirCriteria(string criteria, string titles)
+        {
+            string catalogue = Catalogue.Standard("smart", ", 'collections': [{'name': 'Smart', 'criteria': '" + criteria.Replace("\"", "\\'") + "'}]");
+            Settings.Default.selectionType = 1;
+            Settings.Default.collectionsList = JobTests.collectionId(catalogue, "Smart");
+            new pictureList("/s");
+            Assert.Equal(titles, string.Join(" ", Catalogue.Titles().OrderBy(t => t)));
+        }
+
+        [Theory]
+        [InlineData("selectShutterSpeed", "Gradient")]
+        [InlineData("selectFocalLength", "Fractal")]
+        [InlineData("selectISO", "Fractal")]
+        [InlineData("selectAperture", "Fractal")]
+        [InlineData("selectFlash", "Gradient")]
+        [InlineData("selectCamera", "Square")]
+        [InlineData("selectCity", "Square")]
+        [InlineData("selectRating", "Square")]
+        public void SelectedPicturesFollowEachFilter(string filter, string titles)
+        {
+            Catalogue.Standard("filters");
+            Settings.Default.selectionType = 2;
+            Settings.Default.selectShutterSpeedMin = "1/250";
+            Settings.Default.selectShutterSpeedMax = "1/60";
+            Settings.Default.selectFocalLengthMin = 100;
+            Settings.Default.selectFocalLengthMax = 300;
+            Settings.Default.selectISONumber = 400;
+            Settings.Default.selectApertureList = "f16";
+            Settings.Default.selectFlashFired = 0;
+            Settings.Default.selectCameraValue = "Cam Y";
+            Settings.Default.selectCityList = "Paris";
+            Settings.Default.selectRatingOperator = "<=";
+            Settings.Default.selectRatingValue = "2";
+            foreach (string name in new[] { "selectShutterSpeed", "selectFocalLength", "selectISO", "selectAperture", "selectFlash", "selectCamera", "selectCity", "selectRating" })
+            {
+                Settings.Default[name] = name == filter;
+            }
+            new pictureList("/s");
+            Assert.Equal(titles, string.Join(" ", Catalogue.Titles().OrderBy(t => t)));
+            Settings.Default[filter] = false;
+        }
+
+        [Fact]
+        public void ShutterSpeedsTurnIntoApexAndBack()
+        {
+            Assert.Equal(9.965784, shutterSpeed.toApex("1/1000"), 3);
+            Assert.Equal(-1, shutterSpeed.toApex("2"), 3);
+            Assert.Equal("1/1000 sec", shutterSpeed.fromApex("9.965784"));
+            Assert.Equal("1/100 sec", shutterSpeed.fromApex("6.643856"));
+            Assert.Equal("1 sec", shutterSpeed.fromApex("0"));
+            Assert.Equal("2 secs", shutterSpeed.fromApex("-1"));
+        }
+
+        [Fact]
+        public void DatesNumbersAndTitlesAreFormattedForCaptions()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
+            try
+            {
+                Assert.Equal("10 May 2020 09:00", new lightroomDateTime("2020-05-10T09:00:00").ToString());
+                Assert.Equal("10 May 2020", new lightroomDateTime("2020-05-10").ToString());
+                Assert.Equal("10 May 2020 09:30:15", new lightroomDateTime("2020-05-10T09:30:15").ToString());
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+            Assert.Equal("50", stringFormatting.smartRoundingString("50.0"));
+            Assert.Equal("2.8", stringFormatting.smartRoundingString("2.84"));
+            Assert.Equal("My Title", xmpMetadata.getTitle("<x><dc:title><rdf:Alt><rdf:li xml:lang=\"x-default\"> My Title&#xA;</rdf:li></rdf:Alt></dc:title></x>"));
+            Assert.Equal("", xmpMetadata.getTitle("<x><dc:description/></x>"));
+        }
+
+        [Fact]
+        public void CaptionsShowTheChosenItemsInOrder()
+        {
+            var table = new DataTable();
+            foreach (string column in new[] { "xmp", "caption", "city", "country", "location", "captureTime", "rating", "cameraModel", "lens", "focalLength", "aperture", "shutterSpeed", "isoSpeedRating", "flashFired", "filename" })
+            {
+                table.Columns.Add(column);
+            }
+            DataRow row = table.Rows.Add("Title", "", "Oxford", "England", "", "", "", "Cam", "Lens", "50.0", "4", "6.643856", "200", "0", "a.jpg");
+            string[] items = { "displayTitle", "displayCaption", "displayCity", "displayRating", "displayFocalLength", "displayAperture", "displayShutterSpeed", "displayISO", "displayFlash", "displayCaptureTime" };
+            foreach (string item in items)
+            {
+                Settings.Default[item] = true;
+            }
+            try
+            {
+                Assert.Equal("Title Oxford Unrated 50mm f4 1/100 sec ISO 200 No flash", new caption(row).captionString);
+            }
+            finally
+            {
+                foreach (string item in items)
+                {
+                    Settings.Default[item] = item == "displayTitle" || item == "displayCaption" || item == "displayCaptureTime";
+                }
+            }
+        }
+
+        [Fact]
+        public void PreviewFilesGiveQualityAndTheJpegAfterTheLevelMarker()
+        {
+            string jpeg = Catalogue.Jpeg("preview.jpg", 20, 10);
+            string preview = Path.Combine(Catalogue.Folder, "preview.lrprev");
+            byte[] picture = File.ReadAllBytes(jpeg);
+            File.WriteAllBytes(preview, System.Text.Encoding.ASCII.GetBytes("AgHg\nquality = \"minimal\",\nlevel_2\0").Concat(picture).ToArray());
+            Assert.Equal("minimal", previewFile.getFileQuality(preview));
+            Assert.Equal(picture, previewFile.GetJPG(preview));
+        }
+
+        [Fact]
+        public void PicturesShowTheLargestPreviewOfGoodQuality()
+        {
+            string small = Catalogue.Jpeg("small.jpg", 30, 20), big = Catalogue.Jpeg("big.jpg", 300, 200);
+            Catalogue.Make("quality", "'pictures': [{'jpeg': '" + small + "', 'captureTime': '2020-01-01T10:00:00', 'title': 'Minimal', 'quality': 'minimal'}, {'jpeg': '" + small + "', 'captureTime': '2021-01-01T10:00:00', 'title': 'Standard'}]");
+            var pictures = new pictureList("/s");
+            string folder = Settings.Default.LRDataFolder;
+            string larger = Directory.GetFiles(folder, "*.lrprev", SearchOption.AllDirectories).First(f => File.ReadAllText(f).Contains("standard"));
+            File.WriteAllBytes(larger.Replace("-1.lrprev", "-2.lrprev"), System.Text.Encoding.ASCII.GetBytes("AgHg\nquality = \"final\",\nlevel_3\0").Concat(File.ReadAllBytes(big)).ToArray());
+            var shown = pictures.getNextPicture(System.Windows.Forms.Screen.PrimaryScreen);
+            Assert.Equal("Standard", shown.Item2.Split(' ')[0]);
+            Assert.Equal(300, shown.Item1.Width);
+            Assert.Equal("Standard", pictures.getNextPicture(System.Windows.Forms.Screen.PrimaryScreen).Item2.Split(' ')[0]);
+        }
+    }
+}
