@@ -26,10 +26,11 @@ static struct { Window window; long style; } styles[MAX_STYLES];
 static int styleCount;
 static Display *display;
 
+/* Set around each call, so that a window that has gone (the preview host closed) only makes the
+ * call fail instead of ending the process. */
 static int ignoreErrors(Display *d, XErrorEvent *e) { return 0; }
 
-/* Opens the display once and keeps an X error from ending the process: a window that has gone
- * (the preview host closed) only makes the call fail. */
+/* The display is opened once, on first use. */
 static Display *openDisplay(void)
 {
     if (display == NULL) {
