@@ -148,8 +148,7 @@ namespace LRDisplay
 
             showCaptionCheckBox.Checked = settings.showCaption;
             captionPositionComboBox.SelectedIndex = settings.captionPosition ? 1 : 0;
-            captionFontButton.Font = settings.captionFont;
-            captionFontButton.Text = settings.captionFont.Name + ", " + settings.captionFont.SizeInPoints.ToString(CultureInfo.InvariantCulture) + "pt";
+            showCaptionFont(settings.captionFont);
             captionFontColourButton.BackColor = settings.captionFontColour;
             captionFontOpacityUpDown.Value = settings.captionFontOpacity;
             showCaptionBackgroundCheckBox.Checked = settings.showCaptionBackground;
@@ -295,11 +294,19 @@ namespace LRDisplay
                 dialog.Font = captionFontButton.Font;
                 if (dialog.ShowDialog(this) == DialogResult.OK)
                 {
-                    captionFontButton.Font = dialog.Font;
-                    captionFontButton.Text = dialog.Font.Name + ", " + dialog.Font.SizeInPoints.ToString(CultureInfo.InvariantCulture) + "pt";
+                    showCaptionFont(dialog.Font);
                     Settings.Default.settingsHaveChanged = true;
                 }
             }
+        }
+
+        /// <summary>
+        ///     The font button shows the caption font in that font, with its name and size.
+        /// </summary>
+        private void showCaptionFont(Font font)
+        {
+            captionFontButton.Font = font;
+            captionFontButton.Text = font.Name + ", " + font.SizeInPoints.ToString(CultureInfo.InvariantCulture) + "pt";
         }
 
         private void colourButton_Click(object sender, EventArgs e)
