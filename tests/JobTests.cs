@@ -241,6 +241,11 @@ namespace LRDisplay.Tests
                 Settings.Default.balloonFiller = crypto.Encrypt("10&" + start.ToString());
                 Assert.Equal(registrationStatus.Expired, new trialManager().Registration);
             }
+            using (var host = new Form())
+            using (var expired = new ScreenSaverForm(host.Handle))
+            {
+                Assert.Equal(Resources.Trial_Expired.Size, shownImage(expired).Size);
+            }
 
             Settings.Default.regName = "";
             Assert.False(trial.registerProgram("not a key", "A User", "1234", "1"));
