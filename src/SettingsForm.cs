@@ -335,14 +335,14 @@ namespace LRDisplay
 
         /// <summary>
         ///     Saves the settings. When they changed, the picture list they choose is built from the
-        ///     catalogue and stored as the backup list; an empty list keeps the dialog open.
+        ///     catalogue and stored as the backup list first; an empty list keeps the dialog open,
+        ///     unsaved.
         /// </summary>
         private void okButton_Click(object sender, EventArgs e)
         {
             try
             {
                 saveSettings();
-                Settings.Default.Save();
                 if (Settings.Default.settingsHaveChanged)
                 {
                     pictureList pictures = new pictureList("/c");
@@ -354,9 +354,9 @@ namespace LRDisplay
                     }
                     pictures.storePictureData();
                     Settings.Default.settingsHaveChanged = false;
-                    Settings.Default.Save();
                     logSettings.logUserSettings();
                 }
+                Settings.Default.Save();
                 DialogResult = DialogResult.OK;
                 Close();
             }

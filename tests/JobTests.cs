@@ -178,6 +178,27 @@ namespace LRDisplay.Tests
             }
         }
 
+        [Fact]
+        public void J6_SettingsDialogKeepsAChoiceOfNoPicturesOutOfTheSavedSettings()
+        {
+            Catalogue.Standard("refused");
+            Settings.Default.selectCity = false;
+            Settings.Default.Save();
+            using (var form = new SettingsForm(new trialManager()))
+            {
+                form.Show();
+                control<ComboBox>(form, "selectionTypeComboBox").SelectedIndex = 2;
+                control<CheckBox>(form, "selectCityCheckBox").Checked = true;
+                control<ComboBox>(form, "cityComboBox").Text = "Nowhere";
+                control<Button>(form, "okButton").PerformClick();
+                Assert.True(form.Visible);
+                control<Button>(form, "cancelButton").PerformClick();
+            }
+            Settings.Default.Reload();
+            Assert.Equal(0, Settings.Default.selectionType);
+            Assert.False(Settings.Default.selectCity);
+        }
+
         internal static T control<T>(Form form, string name) where T : Control
         {
             return (T)form.Controls.Find(name, true).Single();
