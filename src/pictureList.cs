@@ -823,8 +823,8 @@ namespace LRDisplay
                     }
                 case "noneOf":
                     {
-                        // Pictures with no lens match, and so do those missing any one of the
-                        // words. There are no brackets here, so this is an OR of all the terms.
+                        // Pictures with no lens match, and so do those missing all of the words.
+                        // There are no brackets here; the ANDed terms bind before the OR.
                         sqlText = sqlText + "ln.value is null or ";
                         words = lensValue.Split(' ');
                         noOfWords = words.Length;
@@ -834,7 +834,7 @@ namespace LRDisplay
                             sqlText = sqlText + "not " + "(" + "ln.value like '%" + thisWord + "%')";
                             if (noOfWords != 1)
                             {
-                                sqlText = sqlText + "or ";
+                                sqlText = sqlText + "and ";
                                 noOfWords -= 1;
                             }
                         }

@@ -131,8 +131,8 @@ namespace LRDisplay
                     }
                 case ("noneOf"):
                     {
-                        // A picture with no location is included. Each word adds an "or not like"
-                        // term, so the picture is kept if any one word is absent.
+                        // A picture with no location is included. Each word adds an "and not like"
+                        // term, so the picture is kept only if every word is absent.
                         pictureQuery = pictureQuery + "lc.value is null or ";
                         String[] words = searchValue.Split(' ');
                         int numberOfWords = words.Length;
@@ -142,7 +142,7 @@ namespace LRDisplay
                             pictureQuery = pictureQuery + "not (lc.value like '%" + word + "%')";
                             if (numberOfWords != 1)
                             {
-                                pictureQuery = pictureQuery + "or ";
+                                pictureQuery = pictureQuery + "and ";
                                 numberOfWords--;
                             }
                         }

@@ -67,18 +67,18 @@ namespace LRDisplay {
                     }
                     break;
                 case "noneOf":
-                    // Images without a camera model are kept, and the "or" chain means a model is
-                    // excluded only if it contains every listed word.
+                    // Images without a camera model are kept, and the "and" chain excludes a model
+                    // that contains any listed word.
                     wherePhotoText +="cm.value is null or ";
                     string[] noneArray = escapeQuotes(workingCriterion.value).Split(' ');
                     words=noneArray.Length;
                     i=0;
                     while(i < noneArray.Length) {
-                        // The not clause is followed directly by "or " without a space, written as
-                        // ")or ".
+                        // The not clause is followed directly by "and " without a space, written as
+                        // ")and ".
                         wherePhotoText +="not (cm.value like '%" + noneArray[i] + "%')";
                         if (words !=1) {
-                            wherePhotoText +="or ";
+                            wherePhotoText +="and ";
                             words--;
                         }
                         i++;

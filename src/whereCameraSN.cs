@@ -69,8 +69,8 @@ namespace LRDisplay
 
                 case "noneOf":
 
-                    // Without enclosing parentheses, the null test and each "not like" are joined
-                    // by or, so a serial passes if any single word is absent.
+                    // The "not like" terms are joined by and, which binds before the null test's
+                    // or, so a serial passes only if every word is absent.
                     finalClause += "sn.value is null or ";
                     wordArray = workingCriterion.value.Split(' ');
                     wordCount = wordArray.Length;
@@ -80,7 +80,7 @@ namespace LRDisplay
                         finalClause += "not (sn.value like '%" + sqlText.escape(aWord) + "%')";
                         if (wordCount != 1)
                         {
-                            finalClause += "or ";
+                            finalClause += "and ";
                             wordCount -= 1;
                         }
                     }

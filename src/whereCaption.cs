@@ -45,8 +45,7 @@ namespace LRDisplay
                         }
                     }
                     break;
-                // A null caption always matches, and so does any caption missing at least one
-                // term.
+                // A null caption always matches, and so does any caption missing every term.
                 case "noneOf":
                     filter = filter + "ip.caption is null or ";
                     string[] thoseCaptions = value.Split(' ');
@@ -54,7 +53,7 @@ namespace LRDisplay
                     foreach (var thisTag in thoseCaptions) {
                         filter = filter + "not (ip.caption like '%" + thisTag + "%')";
                         if (thoseCaptionsCount != 1) {
-                            filter = filter + "or ";
+                            filter = filter + "and ";
                             thoseCaptionsCount--;
                         }
                     }

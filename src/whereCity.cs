@@ -74,7 +74,7 @@ namespace LRDisplay
                         sqlCriterion += "not (ct.value like '%" + impKeywords + "%')";
                         if (operationsLeft != 1)
                         {
-                            sqlCriterion += "or ";
+                            sqlCriterion += "and ";
                             operationsLeft--;
                         }
                     }

@@ -49,8 +49,8 @@ namespace LRDisplay
                     } //foreach
                     break;
                 case "noneOf":
-                    // Images with no copy name always match. The NOT terms are joined by "or", so
-                    // an image fails only when it contains every word.
+                    // Images with no copy name always match. The NOT terms are joined by "and", so
+                    // an image fails when it contains any word.
                     sql = sql + "ai.copyName is null or ";
                     parameters = value.Split(' ');
                     itemNumber = parameters.Length;
@@ -60,7 +60,7 @@ namespace LRDisplay
                         sql = sql + "not (ai.copyName like '%" + criteria + "%')";
                         if (itemNumber != 1)
                         {
-                            sql = sql + "or ";
+                            sql = sql + "and ";
                             itemNumber--;
                         } //if
                     } //foreach

@@ -76,7 +76,7 @@ namespace LRDisplay {
                         foreach (string s in myStrings) {
                             where_Sql += "not (co.value like '%" + escapeValue(s) + "%')";
                             if (string_cnt > 1) {
-                                where_Sql += "or ";
+                                where_Sql += "and ";
                                 string_cnt--;
                             }
                         }

@@ -57,7 +57,7 @@ namespace LRDisplay
                     foreach (var thisTag in thoseCreators) {
                         filter = filter + "not (cr.value like '%" + thisTag + "%')";
                         if (thoseCreatorsCount != 1) {
-                            filter = filter + "or ";
+                            filter = filter + "and ";
                             thoseCreatorsCount--;
                         }
                     }

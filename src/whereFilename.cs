@@ -32,8 +32,8 @@ namespace LRDisplay
                         }
                     }
                     break;
-                // The null test is joined with or, so any one term being absent is enough to
-                // match.
+                // The null test is joined with or, and the terms with and, so every term must be
+                // absent to match.
                 case "noneOf":
                     filter = filter + "lf.idx_filename is null or ";
                     string[] thoseFilenames = value.Split(' ');
@@ -41,7 +41,7 @@ namespace LRDisplay
                     foreach (var thisTag in thoseFilenames) {
                         filter = filter + "not (lf.idx_filename like '%" + thisTag + "%')";
                         if (thoseFilesnamesCount != 1) {
-                            filter = filter + "or ";
+                            filter = filter + "and ";
                             thoseFilesnamesCount--;
                         }
                     }

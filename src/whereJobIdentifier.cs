@@ -52,8 +52,8 @@ namespace LRDisplay
                         }
                     }
                     break;
-                // The null test is joined with or but not bracketed, so the terms read as any one
-                // of them being absent rather than all.
+                // The null test is joined with or and the terms with and, which binds first, so
+                // every term must be absent.
                 case "noneOf":
                     filter = filter + "cr.value is null or ";
                     string[] thoseJobIdentifiers = value.Split(' ');
@@ -61,7 +61,7 @@ namespace LRDisplay
                     foreach (var thisTag in thoseJobIdentifiers) {
                         filter = filter + "not (cr.value like '%" + thisTag + "%')";
                         if (thoseJobIdentifiersCount != 1) {
-                            filter = filter + "or ";
+                            filter = filter + "and ";
                             thoseJobIdentifiersCount--;
                         }
                     }

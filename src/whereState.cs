@@ -83,7 +83,7 @@ namespace LRDisplay
                     } //foreach
                     break;
                 case "noneOf":
-                    // No parentheses are used, so these OR terms join at top level. Images with no
+                    // No parentheses are used: the AND terms bind before the OR. Images with no
                     // state always match.
                     sql = sql + "st.value is null or ";
                     parameters = value.Split(' ');
@@ -94,7 +94,7 @@ namespace LRDisplay
                         sql = sql + "not (" + "st.value like '%" + criteria + "%')";
                         if (itemNumber != 1)
                         {
-                            sql = sql + "or ";
+                            sql = sql + "and ";
                             itemNumber--;
                         } //if
                     } //foreach

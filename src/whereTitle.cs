@@ -63,8 +63,8 @@ namespace LRDisplay
 
                 case "noneOf":
 
-                    // The or-chain has no parentheses, so with two words a title passes if it
-                    // lacks either one of them, not both.
+                    // The and-chain binds before the or, so with two words a title passes only if
+                    // it lacks both of them.
                     finalClause += "getTitle(am.xmp) is null or ";
                     wordArray = workingCriterion.value.Split(' ');
                     wordCount = wordArray.Length;
@@ -74,7 +74,7 @@ namespace LRDisplay
                         finalClause += "not (getTitle(am.xmp) like '%" + sqlText.escape(aWord) + "%')";
                         if (wordCount != 1)
                         {
-                            finalClause += "or ";
+                            finalClause += "and ";
                             wordCount -= 1;
                         }
                     }

@@ -52,6 +52,33 @@ namespace LRDisplay.Tests
         }
 
         [Theory]
+        [InlineData("camera")]
+        [InlineData("cameraSN")]
+        [InlineData("lens")]
+        [InlineData("city")]
+        [InlineData("state")]
+        [InlineData("country")]
+        [InlineData("location")]
+        [InlineData("creator")]
+        [InlineData("jobIdentifier")]
+        [InlineData("caption")]
+        [InlineData("title")]
+        [InlineData("copyname")]
+        [InlineData("filename")]
+        public void NoneOfLeavesOutAPictureWithAnyOfTheWords(string criterion)
+        {
+            var pictures = new[] { "Red Sea", "Green Hill" }.Select(words => "{'jpeg': '" + Catalogue.Jpeg(words + ".jpg", 20, 10) + "', 'captureTime': '2020-01-01T10:00:00'" +
+                string.Concat(new[] { "title", "caption", "camera", "cameraSN", "lens", "city", "state", "country", "location", "creator", "jobIdentifier", "copyName" }
+                    .Select(field => ", '" + field + "': '" + words + "'")) + "}");
+            string criteria = "s = { { criteria = \\'" + criterion + "\\', operation = \\'noneOf\\', value = \\'Sea Blue\\', value2 = \\'\\', }, combine = \\'intersect\\', }";
+            string catalogue = Catalogue.Make("noneof", "'pictures': [" + string.Join(", ", pictures) + "], 'collections': [{'name': 'Smart', 'criteria': '" + criteria + "'}]");
+            Settings.Default.selectionType = 1;
+            Settings.Default.collectionsList = JobTests.collectionId(catalogue, "Smart");
+            new pictureList("/s");
+            Assert.Equal(new[] { "Green Hill" }, Catalogue.Titles());
+        }
+
+        [Theory]
         [InlineData("selectShutterSpeed", "Gradient")]
         [InlineData("selectFocalLength", "Fractal")]
         [InlineData("selectISO", "Fractal")]

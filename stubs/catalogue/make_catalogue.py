@@ -13,7 +13,8 @@ JPEG file with its values, and the collections:
                  "lens": "Lens", "focalLength": 50, "aperture": 4, "shutterSpeed": 6.643856,
                  "iso": 100, "flash": 0, "caption": "...", "title": "...", "city": "...",
                  "country": "...", "location": "...", "keywords": ["sea", "boat"],
-                 "quality": "standard"}],
+                 "quality": "standard", "cameraSN": "...", "state": "...", "creator": "...",
+                 "jobIdentifier": "...", "copyName": "..."}],
    "collections": [{"name": "Regular", "pictures": [1, 0]},
                    {"name": "Smart", "criteria": "s = { ... }"},
                    {"name": "Group", "children": [{"name": ..., ...}]}]}
@@ -58,11 +59,12 @@ def add_picture(db, number, picture, previews):
                          "values (?, ?, ?, ?, ?)", (id_global, folder, base, extension[1:],
                                                     base + extension)).lastrowid
     image = db.execute("insert into Adobe_images (rootFile, captureTime, touchTime, orientation, rating, pick, "
-                       "fileFormat, colorLabels, fileWidth, fileHeight, sidecarStatus) "
-                       "values (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, 0)",
+                       "fileFormat, colorLabels, fileWidth, fileHeight, copyName, sidecarStatus) "
+                       "values (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, 0)",
                        (file_id, picture.get("captureTime"), number, picture.get("orientation", "AB"),
                         picture.get("rating"), picture.get("pick", 0), picture.get("fileFormat", "JPG"),
-                        picture.get("label", ""), picture.get("width", 0), picture.get("height", 0))).lastrowid
+                        picture.get("label", ""), picture.get("width", 0), picture.get("height", 0),
+                        picture.get("copyName"))).lastrowid
     title = picture.get("title")
     xmp = ('<x:xmpmeta><dc:title><rdf:Alt><rdf:li xml:lang="x-default">%s</rdf:li></rdf:Alt></dc:title>'
            '</x:xmpmeta>' % title) if title else "<x:xmpmeta></x:xmpmeta>"
@@ -71,15 +73,20 @@ def add_picture(db, number, picture, previews):
     db.execute("insert into Adobe_imageDevelopSettings (image, croppedWidth, grayscale) values (?, 'uncropped', 0)",
                (image,))
     db.execute("insert into AgLibraryIPTC (image, caption) values (?, ?)", (image, picture.get("caption")))
-    db.execute("insert into AgHarvestedExifMetadata (image, cameraModelRef, lensRef, focalLength, aperture, "
-               "shutterSpeed, isoSpeedRating, flashFired, hasGPS) values (?, ?, ?, ?, ?, ?, ?, ?, 0)",
+    db.execute("insert into AgHarvestedExifMetadata (image, cameraModelRef, cameraSNRef, lensRef, focalLength, "
+               "aperture, shutterSpeed, isoSpeedRating, flashFired, hasGPS) values (?, ?, ?, ?, ?, ?, ?, ?, ?, 0)",
                (image, interned(db, "AgInternedExifCameraModel", picture.get("camera")),
+                interned(db, "AgInternedExifCameraSN", picture.get("cameraSN")),
                 interned(db, "AgInternedExifLens", picture.get("lens")), picture.get("focalLength"),
                 picture.get("aperture"), picture.get("shutterSpeed"), picture.get("iso"), picture.get("flash")))
-    db.execute("insert into AgHarvestedIptcMetadata (image, cityRef, countryRef, locationRef) values (?, ?, ?, ?)",
+    db.execute("insert into AgHarvestedIptcMetadata (image, cityRef, countryRef, locationRef, stateRef, creatorRef, "
+               "jobIdentifierRef) values (?, ?, ?, ?, ?, ?, ?)",
                (image, interned(db, "AgInternedIptcCity", picture.get("city")),
                 interned(db, "AgInternedIptcCountry", picture.get("country")),
-                interned(db, "AgInternedIptcLocation", picture.get("location"))))
+                interned(db, "AgInternedIptcLocation", picture.get("location")),
+                interned(db, "AgInternedIptcState", picture.get("state")),
+                interned(db, "AgInternedIptcCreator", picture.get("creator")),
+                interned(db, "AgInternedIptcJobIdentifier", picture.get("jobIdentifier"))))
     for keyword in picture.get("keywords", []):
         row = db.execute("select id_local from AgLibraryKeyword where lc_name = ?", (keyword.lower(),)).fetchone()
         if row:
