@@ -72,7 +72,7 @@ namespace LRDisplay
         /// Produces an invariant-culture number, or the SQL literal null when the text does not
         /// parse.
         /// </summary>
-        private static string numericValue(string text)
+        internal static string numericValue(string text)
         {
             decimal number;
             if (text != null && Decimal.TryParse(text.Trim(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out number))

@@ -7,41 +7,44 @@ namespace LRDisplay
         public string buildWidth(criterion workingCriterion)
         {
             string sqlCriterion = "select ai.id_local, captureTime, touchTime, orientation, rating, fileFormat, colorLabels, rootFile, pick from Adobe_images ai where ";
+            // The values reach the SQL as numbers only, as in the focal length criterion.
+            string value = whereFocalLength.numericValue(workingCriterion.value);
+            string value2 = whereFocalLength.numericValue(workingCriterion.value2);
             switch (workingCriterion.operation)
             {
                 case "==":
-                    sqlCriterion += "((orientation == 'AB' or orientation == 'CD') and fileWidth = " + workingCriterion.value + ") " +
-                            "or ((orientation == 'BC' or orientation == 'DA' )and fileHeight = " + workingCriterion.value + ")";
+                    sqlCriterion += "((orientation == 'AB' or orientation == 'CD') and fileWidth = " + value + ") " +
+                            "or ((orientation == 'BC' or orientation == 'DA' )and fileHeight = " + value + ")";
                     break;
 
                 case "!=":
-                    sqlCriterion += "((orientation == 'AB' or orientation == 'CD') and fileWidth != " + workingCriterion.value + ") " +
-                            "or ((orientation == 'BC' or orientation == 'DA' )and fileHeight != " + workingCriterion.value + ")";
+                    sqlCriterion += "((orientation == 'AB' or orientation == 'CD') and fileWidth != " + value + ") " +
+                            "or ((orientation == 'BC' or orientation == 'DA' )and fileHeight != " + value + ")";
                     break;
 
                 case ">":
-                    sqlCriterion += "((orientation == 'AB' or orientation == 'CD') and fileWidth > " + workingCriterion.value + ") " +
-                            "or ((orientation == 'BC' or orientation == 'DA' )and fileHeight > " + workingCriterion.value + ")";
+                    sqlCriterion += "((orientation == 'AB' or orientation == 'CD') and fileWidth > " + value + ") " +
+                            "or ((orientation == 'BC' or orientation == 'DA' )and fileHeight > " + value + ")";
                     break;
 
                 case "<":
-                    sqlCriterion += "((orientation == 'AB' or orientation == 'CD') and fileWidth < " + workingCriterion.value + ") " +
-                            "or ((orientation == 'BC' or orientation == 'DA' )and fileHeight < " + workingCriterion.value + ")";
+                    sqlCriterion += "((orientation == 'AB' or orientation == 'CD') and fileWidth < " + value + ") " +
+                            "or ((orientation == 'BC' or orientation == 'DA' )and fileHeight < " + value + ")";
                     break;
 
                 case ">=":
-                    sqlCriterion += "((orientation == 'AB' or orientation == 'CD') and fileWidth >= " + workingCriterion.value + ") " +
-                            "or ((orientation == 'BC' or orientation == 'DA' )and fileHeight >= " + workingCriterion.value + ")";
+                    sqlCriterion += "((orientation == 'AB' or orientation == 'CD') and fileWidth >= " + value + ") " +
+                            "or ((orientation == 'BC' or orientation == 'DA' )and fileHeight >= " + value + ")";
                     break;
 
                 case "<=":
-                    sqlCriterion += "((orientation == 'AB' or orientation == 'CD') and fileWidth <= " + workingCriterion.value + ") " +
-                            "or ((orientation == 'BC' or orientation == 'DA' )and fileHeight <= " + workingCriterion.value + ")";
+                    sqlCriterion += "((orientation == 'AB' or orientation == 'CD') and fileWidth <= " + value + ") " +
+                            "or ((orientation == 'BC' or orientation == 'DA' )and fileHeight <= " + value + ")";
                     break;
 
                 case "in":
-                    sqlCriterion += "((orientation == 'AB' or orientation == 'CD') and fileWidth >= " + workingCriterion.value + " and fileWidth <= " + workingCriterion.value2 + ") " +
-                            "or ((orientation == 'BC' or orientation == 'DA' )and fileHeight >= " + workingCriterion.value + " and fileHeight <= " + workingCriterion.value2 + ")";
+                    sqlCriterion += "((orientation == 'AB' or orientation == 'CD') and fileWidth >= " + value + " and fileWidth <= " + value2 + ") " +
+                            "or ((orientation == 'BC' or orientation == 'DA' )and fileHeight >= " + value + " and fileHeight <= " + value2 + ")";
                     break;
             }
 
