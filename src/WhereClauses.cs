@@ -109,8 +109,8 @@ namespace LRDisplay
                     break;
                 case "thisWeek":
                     // SQLite date() works in UTC here and rolls forward to the next Sunday from
-                    // seven days ago, giving the start of the current week.
-                    finalClause += "substr(datetime(touchTime,'unixepoch','localtime', '+31 years'),1,10) >= date('now','-7 days','weekday 0')"; 
+                    // six days ago, giving the start of the current week (today on a Sunday).
+                    finalClause += "substr(datetime(touchTime,'unixepoch','localtime', '+31 years'),1,10) >= date('now','-6 days','weekday 0')"; 
                     break;
                 case "thisMonth":
                     finalClause = finalClause + "substr(datetime(touchTime,'unixepoch','localtime', '+31 years'),1,7) == '" +

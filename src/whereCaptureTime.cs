@@ -104,9 +104,9 @@ namespace LRDisplay {
                     where_Sql += "captureTime like '" + DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd") + "%'";
                     break;
                 case ("thisWeek"):
-                    // SQLite's date() goes back 7 days and then forward to the next Sunday, which
-                    // gives the start of the current Sunday-based week in UTC.
-                    where_Sql += "substr(captureTime,1,10) >= date('now','-7 days','weekday 0')";
+                    // SQLite's date() goes back 6 days and then forward to the next Sunday, which
+                    // gives the start of the current Sunday-based week in UTC, today on a Sunday.
+                    where_Sql += "substr(captureTime,1,10) >= date('now','-6 days','weekday 0')";
                     break;
                 case ("thisMonth"):
                     where_Sql += "substr(captureTime,1,7) == '" +

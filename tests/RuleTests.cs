@@ -80,6 +80,26 @@ namespace LRDisplay.Tests
             Assert.Equal(new[] { "Green Hill" }, Catalogue.Titles());
         }
 
+        [Fact]
+        public void ThisWeekStartsOnTheLatestSunday()
+        {
+            var thisWeek = new criterion("captureTime", "thisWeek", "", "", "");
+            using (var connection = new System.Data.SQLite.SQLiteConnection("Data Source=:memory:"))
+            using (var command = connection.CreateCommand())
+            {
+                connection.Open();
+                foreach (string clause in new[] { new whereCaptureTime().buildCaptureTime(thisWeek), new whereTouchTime().buildTouchTime(thisWeek) })
+                {
+                    // 13 December 2026 is a Sunday.
+                    foreach (string today in new[] { "2026-12-13", "2026-12-16" })
+                    {
+                        command.CommandText = "select " + clause.Substring(clause.IndexOf("date('now'")).Replace("'now'", "'" + today + "'");
+                        Assert.Equal("2026-12-13", command.ExecuteScalar());
+                    }
+                }
+            }
+        }
+
         [Theory]
         [InlineData("selectShutterSpeed", "Gradient")]
         [InlineData("selectFocalLength", "Fractal")]
