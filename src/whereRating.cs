@@ -23,14 +23,17 @@ namespace LRDisplay {
                     case ("=="):
                     case (">"):
                     case (">="):
-                        // A value of 0 becomes "is null" for ==, > and >=, so "> 0" selects
-                        // unrated images, not rated ones.
-                        if (workingCriterion.value == "0") {
+                        // A value of 0 becomes "is null" for ==; ">= 0" adds the unrated images and
+                        // "> 0" selects the rated ones.
+                        if (workingCriterion.value == "0" && workingCriterion.operation == "==") {
                             where_Sql += "is null ";
                             break;
                         }
 
                         where_Sql += workingCriterion.operation + " " + numericValue(workingCriterion.value) + " ";
+                        if (workingCriterion.value == "0" && workingCriterion.operation == ">=") {
+                            where_Sql += "or rating is null ";
+                        }
                         break;
                 case ("!="):
                             where_Sql += "is not " + numericValue(workingCriterion.value) + " ";

@@ -34,6 +34,8 @@ namespace LRDisplay.Tests
         [InlineData("s = { { criteria = \"rating\", operation = \"<\", value = 3, value2 = 0, }, combine = \"intersect\", }", "Square")]
         [InlineData("s = { { criteria = \"rating\", operation = \">=\", value = 3, value2 = 0, }, combine = \"exclude\", }", "Square")]
         [InlineData("s = { { criteria = \"rating\", operation = \"==\", value = 5, value2 = 0, }, { criteria = \"rating\", operation = \"==\", value = 1, value2 = 0, }, combine = \"union\", }", "Fractal Square")]
+        [InlineData("s = { { criteria = \"rating\", operation = \">\", value = 0, value2 = 0, }, combine = \"intersect\", }", "Fractal Gradient Square")]
+        [InlineData("s = { { criteria = \"rating\", operation = \">=\", value = 0, value2 = 0, }, combine = \"intersect\", }", "Fractal Gradient Square")]
         [InlineData("s = { { criteria = \"camera\", operation = \"==\", value = \"Cam X\", value2 = \"\", }, { criteria = \"focalLength\", operation = \">\", value = 100, value2 = 0, }, combine = \"intersect\", }", "Fractal")]
         [InlineData("s = { { criteria = \"captureTime\", operation = \"in\", value = \"2020-01-01\", value2 = \"2020-12-31\", }, combine = \"intersect\", }", "Gradient")]
         [InlineData("s = { { criteria = \"city\", operation = \"==\", value = \"Paris\", value2 = \"\", }, combine = \"intersect\", }", "Square")]
