@@ -35,14 +35,14 @@ namespace LRDisplay
                     // The bounds are inclusive on both ends and rounded to 6 decimal places. For
                     // example, 2.8 to 5.6 gives ">= 2.8 and aperture <= 5.6".
                     sql = sql + ">= " + Math.Round(Convert.ToDecimal(workingCriterion.value,
-                                  CultureInfo.InvariantCulture), 6) + " and aperture <= " + Math.Round(Convert.ToDecimal(workingCriterion.value2,
-                                  CultureInfo.InvariantCulture), 6) + " ";
+                                  CultureInfo.InvariantCulture), 6).ToString(CultureInfo.InvariantCulture) + " and aperture <= " + Math.Round(Convert.ToDecimal(workingCriterion.value2,
+                                  CultureInfo.InvariantCulture), 6).ToString(CultureInfo.InvariantCulture) + " ";
                     break;
                 default:
                     // The operation text is placed into the SQL as the comparison operator itself,
                     // so it must be a valid SQL operator.
                     sql = sql + workingCriterion.operation + " " + Math.Round(Convert.ToDecimal(workingCriterion.value,
-                                  CultureInfo.InvariantCulture), 6) + " ";
+                                  CultureInfo.InvariantCulture), 6).ToString(CultureInfo.InvariantCulture) + " ";
                     break;
             } //switch
             return sql;

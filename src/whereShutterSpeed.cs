@@ -5,8 +5,8 @@ using System.Linq;
 namespace LRDisplay
 {
     /// <summary>
-    /// Builds a shutter speed query; the value is parsed with the invariant culture, so a decimal
-    /// point is expected whatever the user locale.
+    /// Builds a shutter speed query; the value is parsed and written with the invariant culture, so
+    /// a decimal point is expected and written whatever the user locale.
     /// </summary>
     class whereShutterSpeed
     {
@@ -18,26 +18,26 @@ namespace LRDisplay
             switch (workingCriterion.operation) {
                 case "==":
                 case "!=":
-                    filter = filter + workingCriterion.operation + " " + Math.Round(Convert.ToDecimal(workingCriterion.value, CultureInfo.InvariantCulture), 6) + " ";
+                    filter = filter + workingCriterion.operation + " " + Math.Round(Convert.ToDecimal(workingCriterion.value, CultureInfo.InvariantCulture), 6).ToString(CultureInfo.InvariantCulture) + " ";
                     break;
                 // Comparisons are inverted, so asking for a speed faster than a value becomes a
                 // smaller stored number, per the storage note below.
                 case ">":   // have to reverse logic due to storage as 1/x sec = decimal
-                    filter = filter + "<" + " " + Math.Round(Convert.ToDecimal(workingCriterion.value, CultureInfo.InvariantCulture), 6);
+                    filter = filter + "<" + " " + Math.Round(Convert.ToDecimal(workingCriterion.value, CultureInfo.InvariantCulture), 6).ToString(CultureInfo.InvariantCulture);
                     break;
                 case ">=":      // have to reverse logic due to storage as 1/x sec = decimal
-                    filter = filter + "<=" + " " + Math.Round(Convert.ToDecimal(workingCriterion.value, CultureInfo.InvariantCulture), 6);
+                    filter = filter + "<=" + " " + Math.Round(Convert.ToDecimal(workingCriterion.value, CultureInfo.InvariantCulture), 6).ToString(CultureInfo.InvariantCulture);
                     break;
                 case "<":       // have to reverse logic due to storage as 1/x sec = decimal
-                    filter = filter + ">" + " " + Math.Round(Convert.ToDecimal(workingCriterion.value, CultureInfo.InvariantCulture), 6);
+                    filter = filter + ">" + " " + Math.Round(Convert.ToDecimal(workingCriterion.value, CultureInfo.InvariantCulture), 6).ToString(CultureInfo.InvariantCulture);
                     break;
                 case "<=":      // have to reverse logic due to storage as 1/x sec = decimal
-                    filter = filter + ">=" + " " + Math.Round(Convert.ToDecimal(workingCriterion.value, CultureInfo.InvariantCulture), 6);
+                    filter = filter + ">=" + " " + Math.Round(Convert.ToDecimal(workingCriterion.value, CultureInfo.InvariantCulture), 6).ToString(CultureInfo.InvariantCulture);
                     break;
                 // For "in", value is the upper bound and value2 the lower bound of the stored
                 // number, both inclusive.
                 case "in":
-                    filter = filter + "<= " + Math.Round(Convert.ToDecimal(workingCriterion.value, CultureInfo.InvariantCulture), 6) + " and shutterSpeed >= " + Math.Round(Convert.ToDecimal(workingCriterion.value2, CultureInfo.InvariantCulture), 6) + " ";
+                    filter = filter + "<= " + Math.Round(Convert.ToDecimal(workingCriterion.value, CultureInfo.InvariantCulture), 6).ToString(CultureInfo.InvariantCulture) + " and shutterSpeed >= " + Math.Round(Convert.ToDecimal(workingCriterion.value2, CultureInfo.InvariantCulture), 6).ToString(CultureInfo.InvariantCulture) + " ";
                     break;
                 // An unknown operation leaves the query ending in "where shutterSpeed ", which is
                 // not a complete condition.

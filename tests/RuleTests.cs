@@ -83,6 +83,21 @@ namespace LRDisplay.Tests
         }
 
         [Fact]
+        public void SmartCollectionNumbersKeepTheirDecimalPointInACommaCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                SmartCollectionsSelectByTheirCriteria("s = { { criteria = \"shutterSpeed\", operation = \"in\", value = 9.97, value2 = 9.9, }, { criteria = \"aperture\", operation = \"in\", value = 7.5, value2 = 8.5, }, combine = \"intersect\", }", "Fractal");
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void ThisWeekStartsOnTheLatestSunday()
         {
             var thisWeek = new criterion("captureTime", "thisWeek", "", "", "");
