@@ -98,6 +98,8 @@ namespace LRDisplay
         private bool buildFromDatabase( String startMode)
         {
             this.isDatabaseLocked = false;
+            // The list's SQL is kept here for the log, as the command is disposed before a catch.
+            String commandText = "";
 
             try
             {
@@ -213,6 +215,7 @@ namespace LRDisplay
                         catalogSet.Tables.Add(catalogData);
                         catalogSet.EnforceConstraints = false;
                         catalogData.Clear();
+                        commandText = sql_cmd.CommandText;
                         catalogData.Load( sql_cmd.ExecuteReader() );
                         // pictureDisplayOrder 0 means shuffled order. 1 and 2 sort by capture time
                         // ascending and descending.
@@ -244,7 +247,7 @@ namespace LRDisplay
                 else
                 {
                     log.Error("Accessing catalogue '" + Settings.Default.LRCatalogFile + "'", e);
-                    log.Error("SQL text was - " + sql_cmd.CommandText);
+                    log.Error("SQL text was - " + commandText);
                 }
                 return false;
             }

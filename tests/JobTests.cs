@@ -133,6 +133,13 @@ namespace LRDisplay.Tests
                 command.CommandText = "rollback";
                 command.ExecuteNonQuery();
             }
+
+            // A catalogue that has gone gives the backup list too.
+            Settings.Default.LRCatalogFile = catalogue + ".moved";
+            Settings.Default.databaseLastUsed = new DateTime(2000, 1, 1);
+            Catalogue.ForgetList();
+            new pictureList("/s");
+            Assert.Equal(new[] { "Gradient", "Fractal" }, Catalogue.Titles());
         }
 
         [Fact]
