@@ -278,6 +278,12 @@ namespace LRDisplay
                             break;
                     }
                 }
+                // A criterion that gives no SQL, such as an unsupported metadata status, is left
+                // out, so no combine keyword is written beside it.
+                while (smartClauseSQL.Contains(""))
+                {
+                    smartClauseSQL.Remove("");
+                }
                 int stepCount = smartClauseSQL.Count;
                 foreach (string workingSQLPart in smartClauseSQL)
                 {

@@ -9,11 +9,14 @@ namespace LRDisplay
             {
                 case "hasBeenChanged":
                 case "changedOnDisk":
+                default:
                     /* If we make a selection in Lightroom (eg a rating) the metadata
                      * changes and the image id disappears from the Smart Collection.
                      * The user could wind up selecting the wrong image for processing
-                     * or no image at all.
+                     * or no image at all. So these statuses, like any unknown one,
+                     * select no image.
                      */
+                    whereString = whereString + "0";
                     break;
                 case "unknown":
                     whereString = whereString + "((ai.sidecarStatus = 2) and (am.externalXmpIsDirty = 0))";

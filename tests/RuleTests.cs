@@ -44,6 +44,7 @@ namespace LRDisplay.Tests
         [InlineData("s = { { criteria = \"keywords\", operation = \"any\", value = \"boat\", value2 = \"\", }, combine = \"intersect\", }", "Fractal")]
         [InlineData("s = { { criteria = \"keywords\", operation = \"empty\", value = \"\", value2 = \"\", }, combine = \"intersect\", }", "Square")]
         [InlineData("s = { { criteria = \"metadataStatus\", operation = \"==\", value = \"upToDate\", value2 = \"\", }, combine = \"intersect\", }", "Fractal Gradient Square")]
+        [InlineData("s = { { criteria = \"metadataStatus\", operation = \"==\", value = \"hasBeenChanged\", value2 = \"\", }, { criteria = \"rating\", operation = \"==\", value = 1, value2 = 0, }, combine = \"union\", }", "Square")]
         [InlineData("s = { { criteria = \"width\", operation = \">\", value = \"wide\", value2 = \"\", }, { criteria = \"rating\", operation = \"==\", value = 5, value2 = 0, }, combine = \"union\", }", "Fractal")]
         [InlineData("s = { { criteria = \"height\", operation = \"in\", value = 10, value2 = \"tall\", }, { criteria = \"rating\", operation = \"==\", value = 5, value2 = 0, }, combine = \"union\", }", "Fractal")]
         public void SmartCollectionsSelectByTheirCriteria(string criteria, string titles)
