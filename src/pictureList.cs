@@ -130,7 +130,7 @@ namespace LRDisplay
                             SQLiteDataReader sql_reader = sql_cmd.ExecuteReader();
                             // For "/c" a deleted collection clears the saved choice and returns
                             // true with the list untouched. For "/s" the process exits. Any other
-                            // mode falls through to Read on an empty reader.
+                            // mode returns true with the list untouched.
                             if (!sql_reader.HasRows)
                             {
                                 switch (startMode)
@@ -140,6 +140,8 @@ namespace LRDisplay
                                         break;
                                     case "/c":
                                         Settings.Default.collectionsList = "";
+                                        return true;
+                                    default:
                                         return true;
                                 }
                             }
@@ -273,8 +275,10 @@ namespace LRDisplay
         {
             try
             {
+                // The set is emptied first, so the table that ReadXml adds is index 0, the picture
+                // list.
+                catalogSet.Tables.Clear();
                 catalogSet.ReadXml(this.backupFile);
-                // ReadXml adds tables to catalogSet, and index 0 is taken as the picture list.
                 catalogData = catalogSet.Tables[0];
                 if (Settings.Default.pictureDisplayOrder == 0 && Settings.Default.isRegularCollection == false)
                 {
@@ -526,7 +530,8 @@ namespace LRDisplay
             this.lrcatFile = null;
             String fileQuality = null;
             // Skips pictures until one has a preview file of "final" or "standard" quality. If no
-            // picture qualifies, this loop never ends.
+            // picture qualifies in one pass through the list, null is returned.
+            int picturesTried = 0;
             do
             {
                 pictureForDisplay = this.getPictureData(currentScreen);
@@ -567,7 +572,7 @@ namespace LRDisplay
                     }
                 }
             }
-            while (this.lrcatFile == null);
+            while (this.lrcatFile == null && ++picturesTried < catalogData.Rows.Count);
 
             if (this.lrcatFile != null)
             {

@@ -94,12 +94,13 @@ namespace LRDisplay.Tests
             return catalogue;
         }
 
-        /// <summary>The list is static, as one process shows one list: a test starts from none.</summary>
+        /// <summary>The list is static, as one process shows one list: a test starts from none, as a new process does.</summary>
         public static void ForgetList()
         {
             var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
             typeof(pictureList).GetField("catalogRow", flags).SetValue(null, -1);
             ((System.Data.DataSet)typeof(pictureList).GetField("catalogSet", flags).GetValue(null)).Tables.Clear();
+            typeof(pictureList).GetField("catalogData", flags).SetValue(null, new System.Data.DataTable());
         }
 
         /// <summary>The titles of the list's pictures in the order it holds them.</summary>

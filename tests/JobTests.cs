@@ -134,12 +134,23 @@ namespace LRDisplay.Tests
                 command.ExecuteNonQuery();
             }
 
-            // A catalogue that has gone gives the backup list too.
-            Settings.Default.LRCatalogFile = catalogue + ".moved";
-            Settings.Default.databaseLastUsed = new DateTime(2000, 1, 1);
-            Catalogue.ForgetList();
-            new pictureList("/s");
-            Assert.Equal(new[] { "Gradient", "Fractal" }, Catalogue.Titles());
+            // A catalogue that has gone, or one without a table that the list reads, gives the
+            // backup list too.
+            using (var damage = new SQLiteConnection("Data Source=" + catalogue))
+            using (var command = damage.CreateCommand())
+            {
+                damage.Open();
+                command.CommandText = "drop table AgLibraryIPTC";
+                command.ExecuteNonQuery();
+            }
+            foreach (string file in new[] { catalogue + ".moved", catalogue })
+            {
+                Settings.Default.LRCatalogFile = file;
+                Settings.Default.databaseLastUsed = new DateTime(2000, 1, 1);
+                Catalogue.ForgetList();
+                new pictureList("/s");
+                Assert.Equal(new[] { "Gradient", "Fractal" }, Catalogue.Titles());
+            }
         }
 
         [Fact]
@@ -163,6 +174,12 @@ namespace LRDisplay.Tests
                 Settings.Default.ChangeInterval = 600000;
                 preview.Close();
             }
+
+            // A collection deleted in the catalogue leaves the preview no pictures to show.
+            Settings.Default.selectionType = 1;
+            Settings.Default.collectionsList = "99999";
+            Catalogue.ForgetList();
+            Assert.True(new pictureList("/p").isEmpty());
         }
 
         [Fact]

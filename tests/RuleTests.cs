@@ -235,5 +235,16 @@ namespace LRDisplay.Tests
             Assert.Equal(300, shown.Item1.Width);
             Assert.Equal("Standard", pictures.getNextPicture(System.Windows.Forms.Screen.PrimaryScreen).Item2.Split(' ')[0]);
         }
+
+        [Fact]
+        public void NoPreviewOfGoodQualityGivesNoPicture()
+        {
+            string small = Catalogue.Jpeg("small.jpg", 30, 20);
+            Catalogue.Make("minimal", "'pictures': [{'jpeg': '" + small + "', 'captureTime': '2020-01-01T10:00:00', 'title': 'Minimal', 'quality': 'minimal'}]");
+            var pictures = new pictureList("/s");
+            var next = System.Threading.Tasks.Task.Run(() => pictures.getNextPicture(System.Windows.Forms.Screen.PrimaryScreen));
+            Assert.True(next.Wait(10000), "the search for a preview ends");
+            Assert.Null(next.Result);
+        }
     }
 }
