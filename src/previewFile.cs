@@ -59,7 +59,8 @@ namespace LRDisplay
                     // This should be the last jpeg image in the preview file
                     // Hopefully, Adobe will not change this 
                     levelInitialOffset = 8;
-                    // If no marker exists the counter goes below zero and the search never ends.
+                    // If no marker exists the search ends after level_0, and the bytes after the
+                    // first seven are handed on, which the image reader then refuses.
                     do
                     {
                         // Find 'level_x'
@@ -69,7 +70,7 @@ namespace LRDisplay
                         // are not searched.
                         offsetInFile = FindStringOffset(array, StrToByteArray(levelHeader), 0, offset, filename);
                     } //do
-                    while (offsetInFile == -1);
+                    while (offsetInFile == -1 && levelInitialOffset > 0);
 
                     // Offset past the level header
                     levelOffset = offsetInFile + 8;
@@ -123,9 +124,14 @@ namespace LRDisplay
                         num -= num2;
                     }
 
-                    // 11 skips "quality = " (10 bytes) plus the opening quote. If the marker is
-                    // missing, -1 + 11 makes the read start at offset 10.
-                    offsetInFile = FindStringOffset(array, StrToByteArray("quality = "), 0, offset, filename) + 11;
+                    // 11 skips "quality = " (10 bytes) plus the opening quote. A file without the
+                    // marker has no quality.
+                    offsetInFile = FindStringOffset(array, StrToByteArray("quality = "), 0, offset, filename);
+                    if (offsetInFile == -1)
+                    {
+                        return quality;
+                    }
+                    offsetInFile += 11;
                     // Bytes are copied up to the closing '"' (34). A missing quote runs past the
                     // end of the array and throws IndexOutOfRangeException.
                     while (array[offsetInFile] != 34)

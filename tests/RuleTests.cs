@@ -219,6 +219,10 @@ namespace LRDisplay.Tests
             File.WriteAllBytes(preview, System.Text.Encoding.ASCII.GetBytes("AgHg\nquality = \"minimal\",\nlevel_2\0").Concat(picture).ToArray());
             Assert.Equal("minimal", previewFile.getFileQuality(preview));
             Assert.Equal(picture, previewFile.GetJPG(preview));
+
+            // A file without a level marker, such as a plain JPEG, ends the search for one.
+            var read = System.Threading.Tasks.Task.Run(() => previewFile.GetJPG(jpeg));
+            Assert.True(read.Wait(10000), "the search for a level marker ends");
         }
 
         [Fact]
