@@ -42,23 +42,30 @@ namespace LRDisplay
             if (eventInProgress == false)
             {
                 eventInProgress = true;
-                switch (Settings.Default.multiMonitor)
+                // The flag is cleared even when a change throws, so later ticks go on changing.
+                try
                 {
-                    case 0:
-                        screens[getNextScreenNumber()].changePicture(pictureDetails);
-                        break;
-                    case 1:
-                        foreach (ScreenSaverForm win in screens)
-                        {
-                            win.changePicture(pictureDetails);
-                        }
-                        break;
-                    case 2:
-                        screens[0].changePicture(pictureDetails);
-                        break;
+                    switch (Settings.Default.multiMonitor)
+                    {
+                        case 0:
+                            screens[getNextScreenNumber()].changePicture(pictureDetails);
+                            break;
+                        case 1:
+                            foreach (ScreenSaverForm win in screens)
+                            {
+                                win.changePicture(pictureDetails);
+                            }
+                            break;
+                        case 2:
+                            screens[0].changePicture(pictureDetails);
+                            break;
+                    }
+                    pictureDetails = pictureCollection.getNextPicture(Screen.PrimaryScreen);
                 }
-                pictureDetails = pictureCollection.getNextPicture(Screen.PrimaryScreen);
-                eventInProgress = false;
+                finally
+                {
+                    eventInProgress = false;
+                }
             }
         }
 

@@ -171,6 +171,16 @@ namespace LRDisplay.Tests
                 new changeController(ref screens, ref pictures);
                 waitFor(() => shownImage(preview) != first);
                 Assert.NotSame(first, shownImage(preview));
+
+                // A change that throws, here on a preview form that has gone, stops none after it.
+                var gone = new ScreenSaverForm(host.Handle, pictures.getNextPicture(Screen.PrimaryScreen));
+                gone.Dispose();
+                screens[0] = gone;
+                Thread.Sleep(600);
+                screens[0] = preview;
+                first = shownImage(preview);
+                waitFor(() => shownImage(preview) != first);
+                Assert.NotSame(first, shownImage(preview));
                 Settings.Default.ChangeInterval = 600000;
                 preview.Close();
             }
