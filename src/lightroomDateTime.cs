@@ -80,9 +80,9 @@ namespace LRDisplay
                 }
                 else
                 {
-                    // A field that is 0 is treated as absent. The text stops at the last field
-                    // that is set, so midnight shows as a date only and a time at exactly hh:00
-                    // drops its minutes.
+                    // A time that is all 0 is treated as absent, so midnight shows as a date
+                    // only. Otherwise the time shows to the minute, with seconds when they are
+                    // set.
                     if (month == 0)
                     {
                         return year;
@@ -95,14 +95,14 @@ namespace LRDisplay
                         }
                         else
                         {
-                            if (hour == 0)
+                            if (hour == 0 && minute == 0 && second == 0)
                             {
                                 DateTime onlyDate = new DateTime(Convert.ToInt32(year), month, day);
                                 // "D", "f" and "F" follow the current culture's long date and time
                                 // patterns.
                                 return onlyDate.ToString("D");
                             }
-                            if (minute == 0)
+                            if (minute == 0 && second == 0)
                             {
                                 DateTime onlyMinute = new DateTime(Convert.ToInt32(year), month, day, hour, 0, 0);
                                 // "f" shows no seconds, so only a time with non-zero seconds uses

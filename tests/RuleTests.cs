@@ -172,6 +172,7 @@ namespace LRDisplay.Tests
                 Assert.Equal("10 May 2020 09:00", new lightroomDateTime("2020-05-10T09:00:00").ToString());
                 Assert.Equal("10 May 2020", new lightroomDateTime("2020-05-10").ToString());
                 Assert.Equal("10 May 2020 09:30:15", new lightroomDateTime("2020-05-10T09:30:15").ToString());
+                Assert.Equal("10 May 2020 00:30", new lightroomDateTime("2020-05-10T00:30:00").ToString());
             }
             finally
             {
