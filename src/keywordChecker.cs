@@ -202,8 +202,12 @@ namespace LRDisplay
         // Checks passed keyword against list of all keywords from the catalogue
         // Used to decide if passed search term is a keyword, and whether one-word-removed should be kept
         {
+            // The like filter takes %, *, [ and ] as pattern characters, so each is bracketed to
+            // match itself. Names are compared with the term's doubled quotes undone.
+            string likeKeyword = System.Text.RegularExpressions.Regex.Replace(keyword, @"[\[\]%*]", "[$0]");
+            string storedKeyword = keyword.Replace("''", "'");
             // Check keywords first
-            DataView keywordView = new DataView(keywordNames, "name like '%" + keyword + "%'", "", DataViewRowState.CurrentRows);
+            DataView keywordView = new DataView(keywordNames, "name like '%" + likeKeyword + "%'", "", DataViewRowState.CurrentRows);
             // The like '%term%' filter is only a coarse substring prefilter. In "words" mode each
             // candidate is then checked for an exact whole-name or whole-word match.
             if (keywordView.Count > 0)
@@ -214,14 +218,14 @@ namespace LRDisplay
                     // If any keyword contains an individual word equal to the keyword, we consider it a match
                     foreach (DataRowView d in keywordView)
                     {
-                        if (d.Row.Field<string>("name") == keyword)
+                        if (d.Row.Field<string>("name") == storedKeyword)
                         {
                             return true;
                         }
                         string[] items = d.Row.Field<string>("name").Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                         foreach (string sub in items)
                         {
-                            if (sub == keyword)
+                            if (sub == storedKeyword)
                             {
                                 return true;
                             }
@@ -236,7 +240,7 @@ namespace LRDisplay
                 }
             }
             // Now check synonyms
-            DataView synonymView = new DataView(synonymNames, "name like '%" + keyword + "%'", "", DataViewRowState.CurrentRows);
+            DataView synonymView = new DataView(synonymNames, "name like '%" + likeKeyword + "%'", "", DataViewRowState.CurrentRows);
             if (synonymView.Count > 0)
             {
                 if (operationType == "words")
@@ -245,10 +249,14 @@ namespace LRDisplay
                     // If any keyword contains an individual word equal to the keyword, we consider it a match
                     foreach (DataRowView d in synonymView)
                     {
+                        if (d.Row.Field<string>("name") == storedKeyword)
+                        {
+                            return true;
+                        }
                         string[] items = d.Row.Field<string>("name").Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                         foreach (string sub in items)
                         {
-                            if (sub == keyword)
+                            if (sub == storedKeyword)
                             {
                                 return true;
                             }

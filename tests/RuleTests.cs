@@ -83,6 +83,29 @@ namespace LRDisplay.Tests
             Assert.Equal(new[] { "Green Hill" }, Catalogue.Titles());
         }
 
+        [Theory]
+        [InlineData("words", "captain\\u0027s", "Fractal")]
+        [InlineData("any", "50% off", "Gradient")]
+        [InlineData("words", "old harbour", "Fractal")]
+        public void KeywordTermsMatchQuotesWildcardsAndWholeSynonyms(string operation, string value, string titles)
+        {
+            string a = Catalogue.Jpeg("a.jpg", 60, 40);
+            string catalogue = Catalogue.Make("keywords", "'pictures': [{'jpeg': '" + a + "', 'captureTime': '2020-01-01T10:00:00', 'title': 'Gradient', 'keywords': ['50% off', 'old town', 'harbour wall']}, " +
+                "{'jpeg': '" + a + "', 'captureTime': '2021-01-01T10:00:00', 'title': 'Fractal', 'keywords': ['captain\\u0027s', 'boat']}], " +
+                "'collections': [{'name': 'Smart', 'criteria': 's = { { criteria = \\'keywords\\', operation = \\'" + operation + "\\', value = \\'" + value + "\\', value2 = \\'\\', }, combine = \\'intersect\\', }'}]");
+            using (var connection = new System.Data.SQLite.SQLiteConnection("Data Source=" + catalogue))
+            using (var command = connection.CreateCommand())
+            {
+                connection.Open();
+                command.CommandText = "insert into AgLibraryKeywordSynonym (keyword, name, lc_name) select id_local, 'Old Harbour', 'old harbour' from AgLibraryKeyword where lc_name = 'boat'";
+                command.ExecuteNonQuery();
+            }
+            Settings.Default.selectionType = 1;
+            Settings.Default.collectionsList = JobTests.collectionId(catalogue, "Smart");
+            new pictureList("/s");
+            Assert.Equal(titles, string.Join(" ", Catalogue.Titles()));
+        }
+
         [Fact]
         public void SmartCollectionNumbersKeepTheirDecimalPointInACommaCulture()
         {
