@@ -332,7 +332,8 @@ namespace LRDisplay
                             var captionlines = new StringCollection();
 
                             //Word wrap the caption if it is too long.
-                            if (textSize.Width > e.ClipRectangle.Width*Settings.Default.captionBorderOffset)
+                            // The wrap width is the box's, whatever part of it is being repainted.
+                            if (textSize.Width > ClientRectangle.Width*Settings.Default.captionBorderOffset)
                             {
                                 var captionWords = currentCaption.Split(' ');
                                 var captionLine = "";
@@ -344,7 +345,7 @@ namespace LRDisplay
                                     if (
                                         e.Graphics.MeasureString((captionLine + captionWord).Trim(),
                                             Settings.Default.captionFont).Width >
-                                        e.ClipRectangle.Width*Settings.Default.captionBorderOffset)
+                                        ClientRectangle.Width*Settings.Default.captionBorderOffset)
                                     {
                                         // If a single word is wider than the limit, no wrapping
                                         // can fit it. The whole caption is replaced by a fixed
@@ -352,7 +353,7 @@ namespace LRDisplay
                                         if (
                                             e.Graphics.MeasureString(captionWord.Trim(),
                                                 Settings.Default.captionFont).Width >
-                                            e.ClipRectangle.Width*Settings.Default.captionBorderOffset)
+                                            ClientRectangle.Width*Settings.Default.captionBorderOffset)
                                         {
                                             captionlines.Clear();
                                             captionlines.Add("Caption word was too long");
@@ -419,11 +420,10 @@ namespace LRDisplay
                                 }
                                 // Color.FromArgb needs captionBackgroundOpacity between 0 and 255,
                                 // or it throws. The 10 is the corner radius.
-                                FillRoundedRectangle(
-                                    e.Graphics, captionRect,
-                                    new SolidBrush(
+                                using (var captionBackgroundBrush = new SolidBrush(
                                         Color.FromArgb(Settings.Default.captionBackgroundOpacity,
-                                            Settings.Default.captionBackgroundColour)), 10);
+                                            Settings.Default.captionBackgroundColour)))
+                                    FillRoundedRectangle(e.Graphics, captionRect, captionBackgroundBrush, 10);
                             }
 
                             stringFormat.Alignment = StringAlignment.Near;
@@ -459,6 +459,7 @@ namespace LRDisplay
                                     stringFormat);
                                 lineDisplayCount--;
                             }
+                            captionFontBrush.Dispose();
                         }
                     }
             }

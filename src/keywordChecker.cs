@@ -626,17 +626,19 @@ namespace LRDisplay
                 {
                     sql_cmd.CommandText = "select id_local, lc_name from AgLibraryKeyword";
                     sql_con.Open();
-                    SQLiteDataReader sql_reader = sql_cmd.ExecuteReader();
-                    while (sql_reader.Read())
+                    using (SQLiteDataReader sql_reader = sql_cmd.ExecuteReader())
                     {
-                        DataRow keywordRow = keywordNames.NewRow();
-                        // Ids are stored as strings, so later Find and filter calls must pass
-                        // string ids.
-                        keywordRow["id"] = sql_reader["id_local"].ToString();
-                        // ToString turns a DBNull lc_name into an empty string. The non-empty name
-                        // check in addToKeywordPool relies on that.
-                        keywordRow["name"] = sql_reader["lc_name"].ToString();
-                        keywordNames.Rows.Add(keywordRow);
+                        while (sql_reader.Read())
+                        {
+                            DataRow keywordRow = keywordNames.NewRow();
+                            // Ids are stored as strings, so later Find and filter calls must pass
+                            // string ids.
+                            keywordRow["id"] = sql_reader["id_local"].ToString();
+                            // ToString turns a DBNull lc_name into an empty string. The non-empty
+                            // name check in addToKeywordPool relies on that.
+                            keywordRow["name"] = sql_reader["lc_name"].ToString();
+                            keywordNames.Rows.Add(keywordRow);
+                        }
                     }
                     sql_con.Close();
                 }
@@ -644,6 +646,11 @@ namespace LRDisplay
             catch
             {
                 throw;
+            }
+            finally
+            {
+                // The connection is closed on an error too, and opened again below.
+                sql_con.Close();
             }
 
             // Get the synonyms so we know which keywords to ignore in the keywordNames table
@@ -653,13 +660,15 @@ namespace LRDisplay
                 {
                     sql_cmd.CommandText = "select keyword, lc_name from AgLibraryKeywordSynonym";
                     sql_con.Open();
-                    SQLiteDataReader sql_reader = sql_cmd.ExecuteReader();
-                    while (sql_reader.Read())
+                    using (SQLiteDataReader sql_reader = sql_cmd.ExecuteReader())
                     {
-                        DataRow[] keywordRowSynonymked = keywordNames.Select("id = '" + sql_reader["keyword"].ToString() + "'");
-                        // This assumes every synonym row points at a loaded keyword id. If none
-                        // matches, indexing [0] throws IndexOutOfRangeException.
-                        keywordRowSynonymked[0].SetField<bool>("hasSynonyms", true);
+                        while (sql_reader.Read())
+                        {
+                            DataRow[] keywordRowSynonymked = keywordNames.Select("id = '" + sql_reader["keyword"].ToString() + "'");
+                            // This assumes every synonym row points at a loaded keyword id. If
+                            // none matches, indexing [0] throws IndexOutOfRangeException.
+                            keywordRowSynonymked[0].SetField<bool>("hasSynonyms", true);
+                        }
                     }
                     sql_con.Close();
                 }
@@ -667,6 +676,10 @@ namespace LRDisplay
             catch
             {
                 throw;
+            }
+            finally
+            {
+                sql_con.Dispose();
             }
         }
         // *************************
@@ -695,13 +708,15 @@ namespace LRDisplay
                 {
                     sql_cmd.CommandText = "select keyword, lc_name from AgLibraryKeywordSynonym";
                     sql_con.Open();
-                    SQLiteDataReader sql_reader = sql_cmd.ExecuteReader();
-                    while (sql_reader.Read())
+                    using (SQLiteDataReader sql_reader = sql_cmd.ExecuteReader())
                     {
-                        DataRow keywordRow = synonymNames.NewRow();
-                        keywordRow["id"] = sql_reader["keyword"].ToString();
-                        keywordRow["name"] = sql_reader["lc_name"].ToString();
-                        synonymNames.Rows.Add(keywordRow);
+                        while (sql_reader.Read())
+                        {
+                            DataRow keywordRow = synonymNames.NewRow();
+                            keywordRow["id"] = sql_reader["keyword"].ToString();
+                            keywordRow["name"] = sql_reader["lc_name"].ToString();
+                            synonymNames.Rows.Add(keywordRow);
+                        }
                     }
                     sql_con.Close();
                 }
@@ -709,6 +724,10 @@ namespace LRDisplay
             catch
             {
                 throw;
+            }
+            finally
+            {
+                sql_con.Dispose();
             }
         }
         // *********

@@ -92,7 +92,7 @@ namespace LRDisplay
                     }
                     if (Properties.Settings.Default.selectFlash)
                     {
-                        if (Properties.Settings.Default.selectFlash)
+                        if (Properties.Settings.Default.selectFlashFired == 1)
                         {
                             log.Info("       Flash fired");
                         }

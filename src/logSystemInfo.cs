@@ -48,7 +48,7 @@ namespace LRDisplay
             /// <summary>Represents a pseudo device used to mirror application drawing for remoting or other purposes.</summary>
             MirroringDriver = 0x8,
             /// <summary>The device is VGA compatible.</summary>
-            VGACompatible = 0x16,
+            VGACompatible = 0x10,
             /// <summary>The device is removable; it cannot be the primary display.</summary>
             Removable = 0x20,
             /// <summary>The device has more display modes than its output devices support.</summary>
@@ -122,12 +122,14 @@ namespace LRDisplay
 
             // The outer call lists adapters; the inner call with the adapter name fetches its
             // first monitor into the same structure, so DeviceString holds the monitor
-            // description.
+            // description. An adapter without a monitor is left out.
             for (uint devId = 0; EnumDisplayDevices(null, devId, ref d, 0); devId++) {
                 // cb is reset before each call because the structure is reused between calls.
                 d.cb = Marshal.SizeOf(d);
-                EnumDisplayDevices(d.DeviceName, 0, ref d, 0);
-                result.AppendFormat("#{0}-'{1}'  ", devId, d.DeviceString);
+                if (EnumDisplayDevices(d.DeviceName, 0, ref d, 0))
+                {
+                    result.AppendFormat("#{0}-'{1}'  ", devId, d.DeviceString);
+                }
                 d.cb = Marshal.SizeOf(d);
                 d.cb = Marshal.SizeOf(d);
             }

@@ -66,6 +66,7 @@ namespace LRDisplay
                 // Holds the field being queried when an exception is thrown, so the log names
                 // which lookup hit the lock.
                 String fieldDescription = "";
+                SQLiteConnection connect = null;
                 try
                 {
                     SQLiteConnectionStringBuilder connectionString = new SQLiteConnectionStringBuilder();
@@ -78,9 +79,9 @@ namespace LRDisplay
                     connectionString.FailIfMissing = true;
                     connectionString.DefaultTimeout = 5;
 
-                    // The connection is not in a using block. If a query throws, Close on this
-                    // path is skipped.
-                    SQLiteConnection connect = new SQLiteConnection(connectionString.ToString());
+                    // The connection is not in a using block. If a query throws, the finally
+                    // below closes it.
+                    connect = new SQLiteConnection(connectionString.ToString());
                     connect.Open();
                     using (SQLiteCommand command = connect.CreateCommand())
                     {
@@ -134,6 +135,13 @@ namespace LRDisplay
                             MessageBox.Show("Your catalogue '" + Properties.Settings.Default.LRCatalogFile + "' is locked, probably because Lightroom  is running. Close Lightroom and then re-install LRDisplay", "LRDisplay", MessageBoxButtons.OK, MessageBoxIcon.Information);
                             Environment.Exit(0);
                         }
+                    }
+                }
+                finally
+                {
+                    if (connect != null)
+                    {
+                        connect.Dispose();
                     }
                 }
             }

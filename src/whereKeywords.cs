@@ -120,15 +120,17 @@ namespace LRDisplay
                     sqlCommand.CommandText = "select distinct image, genealogy, lc_name, tag from AgLibraryKeywordImage as lki join AgLibraryKeyword as lk " +
                         "where lki.tag = lk.id_local order by lki.image";
                     LrCat.Open();
-                    SQLiteDataReader dr = sqlCommand.ExecuteReader();
-                    while (dr.Read())
+                    using (SQLiteDataReader dr = sqlCommand.ExecuteReader())
                     {
-                        DataRow newRow = pictureList.NewRow();
-                        newRow["image"] = dr["image"].ToString();
-                        newRow["genealogy"] = dr["genealogy"].ToString();
-                        newRow["name"] = dr["lc_name"].ToString();
-                        newRow["keywordId"] = dr["tag"].ToString();
-                        pictureList.Rows.Add(newRow);
+                        while (dr.Read())
+                        {
+                            DataRow newRow = pictureList.NewRow();
+                            newRow["image"] = dr["image"].ToString();
+                            newRow["genealogy"] = dr["genealogy"].ToString();
+                            newRow["name"] = dr["lc_name"].ToString();
+                            newRow["keywordId"] = dr["tag"].ToString();
+                            pictureList.Rows.Add(newRow);
+                        }
                     }
                     LrCat.Close();
                 }
@@ -137,6 +139,10 @@ namespace LRDisplay
             {
                 log.Error("Database error while creating a list of images and their keywords", e);
                 throw;
+            }
+            finally
+            {
+                LrCat.Dispose();
             }
         }
 
@@ -158,10 +164,12 @@ namespace LRDisplay
                     sqlCommand.CommandText = "select ai.id_local from Adobe_images ai left join AgLibraryKeywordImage aki " +
                                 "on ai.id_local = aki.image where aki.image is null";
                     LrCat.Open();
-                    SQLiteDataReader dr = sqlCommand.ExecuteReader();
-                    while (dr.Read())
+                    using (SQLiteDataReader dr = sqlCommand.ExecuteReader())
                     {
-                        subset += "'" + dr["id_local"].ToString() + "',";
+                        while (dr.Read())
+                        {
+                            subset += "'" + dr["id_local"].ToString() + "',";
+                        }
                     }
                     LrCat.Close();
                     return subset;
@@ -171,6 +179,10 @@ namespace LRDisplay
             {
                 log.Error("Database error while creating a list of images with no keywords", e);
                 throw;
+            }
+            finally
+            {
+                LrCat.Dispose();
             }
         }
     }

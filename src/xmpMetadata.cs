@@ -23,7 +23,7 @@ namespace LRDisplay
                         titlePosition = workingXmpString.IndexOf(">", StringComparison.CurrentCulture);
                         workingXmpString = workingXmpString.Substring(titlePosition + 1);
                         titlePosition = workingXmpString.IndexOf("<", StringComparison.CurrentCulture);
-                        workingXmpString = workingXmpString.Substring(0, titlePosition).Replace("/n", string.Empty).Trim();
+                        workingXmpString = workingXmpString.Substring(0, titlePosition).Replace("\n", string.Empty).Trim();
                         // Some titles have &#xA; in them for some reason
                         workingXmpString = workingXmpString.Replace("&#xA;", "");
                         return workingXmpString;
