@@ -18,7 +18,7 @@ namespace LRDisplay
             }
             if (criteriaSQL.Length == 0)
             {
-                /* eg Any Metadata Status produces no criteria SQL.
+                /* eg criteria of no known kind produce no criteria SQL.
                  * Return empty and let the caller treat it as 0 results.
                 */
                 return ""; 
@@ -278,8 +278,8 @@ namespace LRDisplay
                             break;
                     }
                 }
-                // A criterion that gives no SQL, such as an unsupported metadata status, is left
-                // out, so no combine keyword is written beside it.
+                // A criterion that gives no SQL is left out, so no combine keyword is written
+                // beside it.
                 while (smartClauseSQL.Contains(""))
                 {
                     smartClauseSQL.Remove("");

@@ -8,9 +8,9 @@ using Xunit;
 namespace LRDisplay.Tests
 {
     /// <summary>
-    /// The rules the jobs rest on: criteria parsing, the smart collection builders run against a
-    /// catalogue, the selected-pictures filters, shutter speeds, dates, numbers, titles, captions
-    /// and preview files.
+    /// The rules the jobs rest on: criteria parsing, the smart collection builders and keyword
+    /// terms run against a catalogue, the selected-pictures filters, shutter speeds, dates,
+    /// numbers, titles, captions and preview files.
     /// </summary>
     public class RuleTests
     {
