@@ -54,8 +54,10 @@ namespace LRDisplay
                 // it alone.
                 Cursor.Hide();
                 this.Bounds = Bounds;
-                pictureBox1.BackgroundImage = firstPictureDetails.Item1;
-                currentCaption = firstPictureDetails.Item2;
+                // A first picture whose preview could not be read comes as null: the form starts
+                // empty until the next change.
+                pictureBox1.BackgroundImage = firstPictureDetails?.Item1;
+                currentCaption = firstPictureDetails?.Item2;
                 pictureBox1.Show();
             }
             catch (Exception e)
@@ -119,8 +121,8 @@ namespace LRDisplay
                 Thread.CurrentThread.CurrentCulture = new CultureInfo("en-GB");
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-GB");
                 InitializeComponent();
-                pictureBox1.BackgroundImage = firstPictureDetails.Item1;
-                currentCaption = firstPictureDetails.Item2;
+                pictureBox1.BackgroundImage = firstPictureDetails?.Item1;
+                currentCaption = firstPictureDetails?.Item2;
                 SetParent(Handle, PreviewWndHandle);
                 // -16 is GWL_STYLE and 0x40000000 is WS_CHILD. After SetParent, the form becomes a
                 // child window, so it is clipped to the preview window and moves with it. OR-ing

@@ -45,20 +45,24 @@ namespace LRDisplay
                 // The flag is cleared even when a change throws, so later ticks go on changing.
                 try
                 {
-                    switch (Settings.Default.multiMonitor)
+                    // A picture whose preview could not be read comes as null and is skipped.
+                    if (pictureDetails != null)
                     {
-                        case 0:
-                            screens[getNextScreenNumber()].changePicture(pictureDetails);
-                            break;
-                        case 1:
-                            foreach (ScreenSaverForm win in screens)
-                            {
-                                win.changePicture(pictureDetails);
-                            }
-                            break;
-                        case 2:
-                            screens[0].changePicture(pictureDetails);
-                            break;
+                        switch (Settings.Default.multiMonitor)
+                        {
+                            case 0:
+                                screens[getNextScreenNumber()].changePicture(pictureDetails);
+                                break;
+                            case 1:
+                                foreach (ScreenSaverForm win in screens)
+                                {
+                                    win.changePicture(pictureDetails);
+                                }
+                                break;
+                            case 2:
+                                screens[0].changePicture(pictureDetails);
+                                break;
+                        }
                     }
                     pictureDetails = pictureCollection.getNextPicture(Screen.PrimaryScreen);
                 }

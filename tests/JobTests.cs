@@ -62,6 +62,51 @@ namespace LRDisplay.Tests
         }
 
         [Fact]
+        public void J1_APreviewThatCannotBeReadIsPassedOver()
+        {
+            string catalogue = Catalogue.Standard("unreadable");
+            // Oldest first: Square's and Gradient's previews are refused by the image reader, and
+            // Fractal follows them.
+            foreach (string file in new[] { "c", "a" })
+            {
+                string preview = Directory.GetFiles(Settings.Default.LRDataFolder, previewId(catalogue, file) + "*", SearchOption.AllDirectories).Single();
+                File.WriteAllBytes(preview, System.Text.Encoding.ASCII.GetBytes("AgHg\nquality = \"standard\",\nlevel_1\0not a picture"));
+            }
+            Settings.Default.ChangeInterval = 200;
+            var screens = new controlScreens(registrationStatus.Trial);
+            try
+            {
+                Assert.Null(shownImage(screens.mainScreen));
+                waitFor(() => shownImage(screens.mainScreen) != null);
+                Assert.StartsWith("Fractal ", shownCaption(screens.mainScreen));
+            }
+            finally
+            {
+                stopChanges();
+                screens.mainScreen.Close();
+            }
+        }
+
+        private static string previewId(string catalogue, string baseName)
+        {
+            using (var connection = new SQLiteConnection("Data Source=" + catalogue))
+            using (var command = connection.CreateCommand())
+            {
+                connection.Open();
+                command.CommandText = "select id_global from AgLibraryFile where baseName = @baseName";
+                command.Parameters.AddWithValue("@baseName", baseName);
+                return command.ExecuteScalar().ToString();
+            }
+        }
+
+        /// <summary>Stops the change controller's timer, which would go on into later tests.</summary>
+        private static void stopChanges()
+        {
+            Settings.Default.ChangeInterval = 600000;
+            ((System.Timers.Timer)typeof(changeController).GetField("mainTimer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Stop();
+        }
+
+        [Fact]
         public void J2_EachSelectionGivesItsPictures()
         {
             string catalogue = Catalogue.Standard("selection");
@@ -181,7 +226,7 @@ namespace LRDisplay.Tests
                 first = shownImage(preview);
                 waitFor(() => shownImage(preview) != first);
                 Assert.NotSame(first, shownImage(preview));
-                Settings.Default.ChangeInterval = 600000;
+                stopChanges();
                 preview.Close();
             }
 
