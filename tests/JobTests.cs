@@ -69,7 +69,8 @@ namespace LRDisplay.Tests
             // Fractal follows them.
             foreach (string file in new[] { "c", "a" })
             {
-                string preview = Directory.GetFiles(Settings.Default.LRDataFolder, previewId(catalogue, file) + "*", SearchOption.AllDirectories).Single();
+                string id = catalogueValue(catalogue, "select id_global from AgLibraryFile where baseName = @value", file);
+                string preview = Directory.GetFiles(Settings.Default.LRDataFolder, id + "*", SearchOption.AllDirectories).Single();
                 File.WriteAllBytes(preview, System.Text.Encoding.ASCII.GetBytes("AgHg\nquality = \"standard\",\nlevel_1\0not a picture"));
             }
             Settings.Default.ChangeInterval = 200;
@@ -84,18 +85,6 @@ namespace LRDisplay.Tests
             {
                 stopChanges();
                 screens.mainScreen.Close();
-            }
-        }
-
-        private static string previewId(string catalogue, string baseName)
-        {
-            using (var connection = new SQLiteConnection("Data Source=" + catalogue))
-            using (var command = connection.CreateCommand())
-            {
-                connection.Open();
-                command.CommandText = "select id_global from AgLibraryFile where baseName = @baseName";
-                command.Parameters.AddWithValue("@baseName", baseName);
-                return command.ExecuteScalar().ToString();
             }
         }
 
@@ -141,12 +130,18 @@ namespace LRDisplay.Tests
 
         internal static string collectionId(string catalogue, string name)
         {
+            return catalogueValue(catalogue, "select id_local from AgLibraryCollection where name = @value", name);
+        }
+
+        /// <summary>The first column of the query's first row, with @value given.</summary>
+        private static string catalogueValue(string catalogue, string query, string value)
+        {
             using (var connection = new SQLiteConnection("Data Source=" + catalogue))
             using (var command = connection.CreateCommand())
             {
                 connection.Open();
-                command.CommandText = "select id_local from AgLibraryCollection where name = @name";
-                command.Parameters.AddWithValue("@name", name);
+                command.CommandText = query;
+                command.Parameters.AddWithValue("@value", value);
                 return command.ExecuteScalar().ToString();
             }
         }

@@ -50,10 +50,31 @@ namespace LRDisplay.Tests
         public void SmartCollectionsSelectByTheirCriteria(string criteria, string titles)
         {
             string catalogue = Catalogue.Standard("smart", ", 'collections': [{'name': 'Smart', 'criteria': '" + criteria.Replace("\"", "\\'") + "'}]");
+            showSmartCollection(catalogue);
+            Assert.Equal(titles, string.Join(" ", Catalogue.Titles().OrderBy(t => t)));
+        }
+
+        /// <summary>Builds the list of the catalogue's smart collection "Smart", as /s does.</summary>
+        private static void showSmartCollection(string catalogue)
+        {
             Settings.Default.selectionType = 1;
             Settings.Default.collectionsList = JobTests.collectionId(catalogue, "Smart");
             new pictureList("/s");
-            Assert.Equal(titles, string.Join(" ", Catalogue.Titles().OrderBy(t => t)));
+        }
+
+        /// <summary>Runs the action with the thread's culture set to the named one, then puts it back.</summary>
+        private static void inCulture(string name, Action action)
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(name);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Theory]
@@ -77,9 +98,7 @@ namespace LRDisplay.Tests
                     .Select(field => ", '" + field + "': '" + words + "'")) + "}");
             string criteria = "s = { { criteria = \\'" + criterion + "\\', operation = \\'noneOf\\', value = \\'Sea Blue\\', value2 = \\'\\', }, combine = \\'intersect\\', }";
             string catalogue = Catalogue.Make("noneof", "'pictures': [" + string.Join(", ", pictures) + "], 'collections': [{'name': 'Smart', 'criteria': '" + criteria + "'}]");
-            Settings.Default.selectionType = 1;
-            Settings.Default.collectionsList = JobTests.collectionId(catalogue, "Smart");
-            new pictureList("/s");
+            showSmartCollection(catalogue);
             Assert.Equal(new[] { "Green Hill" }, Catalogue.Titles());
         }
 
@@ -100,25 +119,14 @@ namespace LRDisplay.Tests
                 command.CommandText = "insert into AgLibraryKeywordSynonym (keyword, name, lc_name) select id_local, 'Old Harbour', 'old harbour' from AgLibraryKeyword where lc_name = 'boat'";
                 command.ExecuteNonQuery();
             }
-            Settings.Default.selectionType = 1;
-            Settings.Default.collectionsList = JobTests.collectionId(catalogue, "Smart");
-            new pictureList("/s");
+            showSmartCollection(catalogue);
             Assert.Equal(titles, string.Join(" ", Catalogue.Titles()));
         }
 
         [Fact]
         public void SmartCollectionNumbersKeepTheirDecimalPointInACommaCulture()
         {
-            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
-            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
-            try
-            {
-                SmartCollectionsSelectByTheirCriteria("s = { { criteria = \"shutterSpeed\", operation = \"in\", value = 9.97, value2 = 9.9, }, { criteria = \"aperture\", operation = \"in\", value = 7.5, value2 = 8.5, }, combine = \"intersect\", }", "Fractal");
-            }
-            finally
-            {
-                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
-            }
+            inCulture("de-DE", () => SmartCollectionsSelectByTheirCriteria("s = { { criteria = \"shutterSpeed\", operation = \"in\", value = 9.97, value2 = 9.9, }, { criteria = \"aperture\", operation = \"in\", value = 7.5, value2 = 8.5, }, combine = \"intersect\", }", "Fractal"));
         }
 
         [Fact]
@@ -188,19 +196,13 @@ namespace LRDisplay.Tests
         [Fact]
         public void DatesNumbersAndTitlesAreFormattedForCaptions()
         {
-            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
-            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
-            try
+            inCulture("en-GB", () =>
             {
                 Assert.Equal("10 May 2020 09:00", new lightroomDateTime("2020-05-10T09:00:00").ToString());
                 Assert.Equal("10 May 2020", new lightroomDateTime("2020-05-10").ToString());
                 Assert.Equal("10 May 2020 09:30:15", new lightroomDateTime("2020-05-10T09:30:15").ToString());
                 Assert.Equal("10 May 2020 00:30", new lightroomDateTime("2020-05-10T00:30:00").ToString());
-            }
-            finally
-            {
-                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
-            }
+            });
             Assert.Equal("50", stringFormatting.smartRoundingString("50.0"));
             Assert.Equal("2.8", stringFormatting.smartRoundingString("2.84"));
             Assert.Equal("My Title", xmpMetadata.getTitle("<x><dc:title><rdf:Alt><rdf:li xml:lang=\"x-default\"> My Title&#xA;</rdf:li></rdf:Alt></dc:title></x>"));
