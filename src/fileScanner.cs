@@ -40,8 +40,8 @@ namespace LRDisplay
                     {
                         int bytesRead = tempStream.Read(CacheFileBuffer, bufferPosition, bufferSize);
                         if (bytesRead == 0) { break; }
-                        bufferPosition = bufferPosition + (int)bytesRead;
-                        bufferSize = bufferSize - (int)bytesRead;
+                        bufferPosition = bufferPosition + bytesRead;
+                        bufferSize = bufferSize - bytesRead;
                     }
                 }
             }
@@ -151,8 +151,8 @@ namespace LRDisplay
 
                 int stopIndex = count > 0 ? Math.Min(startIndex + count, CacheFileBuffer.Length) : CacheFileBuffer.Length;
 
-                // padP is the "pointer" within the pattern being searched for
-                int padP = 0;
+                // patternPosition is the position within the pattern being searched for
+                int patternPosition = 0;
 
                 // how far through the pattern the previous byte had matched
                 int resultsStart = 0;
@@ -161,23 +161,23 @@ namespace LRDisplay
                 {
 
                     // point to 'last' match result before it is reset
-                    resultsStart = padP;
+                    resultsStart = patternPosition;
 
                     // A naive matcher: on mismatch after a partial match, ptr is moved back so
                     // scanning restarts one byte after where the partial match began.
-                    if (CacheFileBuffer[ptr] == pattern[padP])
+                    if (CacheFileBuffer[ptr] == pattern[patternPosition])
                     {
-                        padP++;
+                        patternPosition++;
                     }
                     else
                     {
-                        padP = 0;
+                        patternPosition = 0;
                     }
 
                     // jump back by the amoutnt of progress we had made though searching for patterm, unless we are at the first cache variable
                     if (resultsStart > 0)
                     {
-                        if (padP == 0)
+                        if (patternPosition == 0)
                         {
                             ptr = ptr - resultsStart;
                             resultsStart = 0;
@@ -185,14 +185,14 @@ namespace LRDisplay
                     }
 
                     // We have found an occurrence of the pattern in the cached file.
-                    // padP is now pattern.Length, which tells us where the pattern ends
+                    // patternPosition is now pattern.Length, which tells us where the pattern ends
                     // all we need to return is the start of the pattern in the original stream
-                    if ((padP == pattern.Length))
+                    if ((patternPosition == pattern.Length))
                     {
                         // returns the character position of the start of the pattern the call is looking for - which is what 
                         // needs to be made 'bufferPosition' so that subsequent requests start where you expect them to
 
-                        return (ptr - padP) + 1;
+                        return (ptr - patternPosition) + 1;
                     }
                 }
                 return -1;

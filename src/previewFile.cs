@@ -34,25 +34,25 @@ namespace LRDisplay
                 {
                     // The whole file is read into memory. Lengths over int.MaxValue fail at the
                     // cast on the next line.
-                    byte[] array = new byte[fileStream.Length];
-                    int num = (int)fileStream.Length;
+                    byte[] fileBytes = new byte[fileStream.Length];
+                    int bytesLeft = (int)fileStream.Length;
                     int offset = 0;
-                    int num2 = 0;
+                    int bytesRead = 0;
                     int offsetInFile;
                     int levelOffset = 0;
                     int levelInitialOffset = 0;
                     string levelHeader = "";
 
                     // Read file contents
-                    while (num > 0)
+                    while (bytesLeft > 0)
                     {
-                        num2 = fileStream.Read(array, offset, num);
-                        if (num2 == 0)
+                        bytesRead = fileStream.Read(fileBytes, offset, bytesLeft);
+                        if (bytesRead == 0)
                         {
                             break;
                         }
-                        offset += num2;
-                        num -= num2;
+                        offset += bytesRead;
+                        bytesLeft -= bytesRead;
                     }
 
                     // Go to the section of the file with the preview data 
@@ -68,7 +68,7 @@ namespace LRDisplay
                         levelHeader = "level_" + levelInitialOffset.ToString(CultureInfo.InvariantCulture);
                         // offset is the number of bytes actually read, so unfilled trailing bytes
                         // are not searched.
-                        offsetInFile = FindStringOffset(array, StrToByteArray(levelHeader), 0, offset, filename);
+                        offsetInFile = FindStringOffset(fileBytes, StrToByteArray(levelHeader), 0, offset, filename);
                     } //do
                     while (offsetInFile == -1 && levelInitialOffset > 0);
 
@@ -76,13 +76,13 @@ namespace LRDisplay
                     levelOffset = offsetInFile + 8;
 
                     // Create the destination array
-                    byte[] array2 = new byte[array.Length - levelOffset];
+                    byte[] jpegBytes = new byte[fileBytes.Length - levelOffset];
 
                     // Copy jpg from source array into destination array
-                    Array.Copy(array, levelOffset, array2, 0, array.Length - levelOffset);
+                    Array.Copy(fileBytes, levelOffset, jpegBytes, 0, fileBytes.Length - levelOffset);
                     // Everything from the marker to the end of the file is returned, including any
                     // bytes after the JPEG.
-                    return array2;
+                    return jpegBytes;
                 } // using
             } // try
             catch (Exception ex)
@@ -105,28 +105,28 @@ namespace LRDisplay
                 using (FileStream fileStream = new FileStream(filename, FileMode.Open, FileAccess.Read))
                 {
                     // The file is read completely, the same way as in GetJPG.
-                    byte[] array = new byte[fileStream.Length];
-                    int num = (int)fileStream.Length;
+                    byte[] fileBytes = new byte[fileStream.Length];
+                    int bytesLeft = (int)fileStream.Length;
                     int offset = 0;
-                    int num2 = 0;
+                    int bytesRead = 0;
                     int offsetInFile = 0;
                     string quality = "";
 
                     // Read the file contents
-                    while (num > 0)
+                    while (bytesLeft > 0)
                     {
-                        num2 = fileStream.Read(array, offset, num);
-                        if (num2 == 0)
+                        bytesRead = fileStream.Read(fileBytes, offset, bytesLeft);
+                        if (bytesRead == 0)
                         {
                             break;
                         }
-                        offset += num2;
-                        num -= num2;
+                        offset += bytesRead;
+                        bytesLeft -= bytesRead;
                     }
 
                     // 11 skips "quality = " (10 bytes) plus the opening quote. A file without the
                     // marker has no quality.
-                    offsetInFile = FindStringOffset(array, StrToByteArray("quality = "), 0, offset, filename);
+                    offsetInFile = FindStringOffset(fileBytes, StrToByteArray("quality = "), 0, offset, filename);
                     if (offsetInFile == -1)
                     {
                         return quality;
@@ -134,11 +134,11 @@ namespace LRDisplay
                     offsetInFile += 11;
                     // Bytes are copied up to the closing '"' (34). A missing quote runs past the
                     // end of the array and throws IndexOutOfRangeException.
-                    while (array[offsetInFile] != 34)
+                    while (fileBytes[offsetInFile] != 34)
                     {
                         // Each byte is cast to a char, so only single-byte characters come through
                         // unchanged.
-                        quality = quality + (char)array[offsetInFile];
+                        quality = quality + (char)fileBytes[offsetInFile];
                         offsetInFile++;
                     } //while
                     return quality;
@@ -173,27 +173,26 @@ namespace LRDisplay
                 int i = startIndex;
                 // A negative count means the search runs to the end of the array, and a positive
                 // count is clamped to the array length.
-                int num = (count > 0) ? Math.Min(startIndex + count, array.Length) : array.Length;
-                int num2 = 0;
-                int num3 = 0;
-                while (i < num)
+                int stopIndex = (count > 0) ? Math.Min(startIndex + count, array.Length) : array.Length;
+                int matched = 0;
+                int previouslyMatched = 0;
+                while (i < stopIndex)
                 {
-                    num3 = num2;
-                    int num4 = (array[i] != pattern[num2]) ? 0 : (num2 + 1);
-                    num2 = num4;
-                    if (num2 == pattern.Length)
+                    previouslyMatched = matched;
+                    matched = (array[i] != pattern[matched]) ? 0 : (matched + 1);
+                    if (matched == pattern.Length)
                     {
                         // i is the index of the last matched byte, so the start is i minus the
                         // pattern length plus 1.
-                        return i - num2 + 1;
+                        return i - matched + 1;
                     }
                     // When a partial match fails, the scan steps back so it restarts one byte
                     // after where that partial match began, and overlapping candidates are not
                     // skipped.
-                    if (num3 > 0 && num2 == 0)
+                    if (previouslyMatched > 0 && matched == 0)
                     {
-                        i -= num3;
-                        num3 = 0;
+                        i -= previouslyMatched;
+                        previouslyMatched = 0;
                     }
                     i++;
                 }
