@@ -54,7 +54,7 @@ namespace LRDisplay
             countAdjustedParameters = adjustedParameters.Count;             // Number of keywords being checked against
         }
         // **********************
-        // *** evaluateString ***
+        // *** evaluateParameters ***
         // **********************
         private StringCollection evaluateParameters(string searchTermsString)
         // Evaluate passed parameters for keywordPool
@@ -112,15 +112,15 @@ namespace LRDisplay
                         // Keep removing one at a time from the end
                         // Add any keywords found on the way
                         // Stop when string has been emptied
-                        for (string nx = searchTerms; nx.Length > 0; nx = removeLastWord(nx))
+                        for (string subPhrase = searchTerms; subPhrase.Length > 0; subPhrase = removeLastWord(subPhrase))
                         {
                             // Every leading and trailing sub-phrase is tried. For "17-35 2.8" the
                             // outer loop checks "17-35 2.8", then "17-35", then "2.8", so both a
                             // lens name and a shorter word can be added. The work grows with the
                             // square of the word count.
-                            if (isKeyword(nx))
+                            if (isKeyword(subPhrase))
                             {
-                                returnCollection.Add(nx.Replace("''", "'"));
+                                returnCollection.Add(subPhrase.Replace("''", "'"));
                             }
                         }
                         // Remove the first word and start checking again
@@ -277,7 +277,7 @@ namespace LRDisplay
             }
         }
         // *********************
-        // *** addKeywordPool ***
+        // *** addToKeywordPool ***
         // *********************
         public void addToKeywordPool(string genealogy, string keyword, string keywordId)
         // Adds passed keyword to collection representing the pool of keywords to match
@@ -381,9 +381,9 @@ namespace LRDisplay
             keywordPool.Clear();
         }
         // ***********************
-        // *** keywordPoolCount ***
+        // *** adjustedParameterCount ***
         // ***********************
-        public int keywordPoolCount()
+        public int adjustedParameterCount()
         // Retrieve the number of adjusted search parameters - just getter for a variable
         {
             return countAdjustedParameters;
@@ -404,11 +404,11 @@ namespace LRDisplay
                     found = false;
                     foreach (string searchTerm in adjustedParameters)
                     {
-                        foreach (string synonym in keywordPool)
+                        foreach (string poolKeyword in keywordPool)
                         {
                             // A substring test is used, so "zea" matches a pool entry of "new
                             // zealand".
-                            if (synonym.Contains(searchTerm))
+                            if (poolKeyword.Contains(searchTerm))
                             {
                                 found = true;
                                 break;
@@ -428,9 +428,9 @@ namespace LRDisplay
                     {
                         foreach (string searchTerm in adjustedParameters)
                         {
-                            foreach (string synonym in keywordPool)
+                            foreach (string poolKeyword in keywordPool)
                             {
-                                if (synonym.Contains(searchTerm))
+                                if (poolKeyword.Contains(searchTerm))
                                 {
                                     found = false;
                                     break;
@@ -453,11 +453,11 @@ namespace LRDisplay
                     foreach (string searchTerm in adjustedParameters)
                     {
                         localFound = false;
-                        foreach (string synonym in keywordPool)
+                        foreach (string poolKeyword in keywordPool)
                         {
                             // Each search term must prefix either a whole pool entry or one word
                             // of it. All terms must succeed for a picture to match.
-                            if (synonym.StartsWith(searchTerm))
+                            if (poolKeyword.StartsWith(searchTerm))
                             {
                                 localFound = true;
                                 break;
@@ -465,7 +465,7 @@ namespace LRDisplay
                             else
                             {
                                 // Covers something like 'New Zealand' compared with 'new'
-                                items = synonym.Split(keywordDelimiters, StringSplitOptions.RemoveEmptyEntries);
+                                items = poolKeyword.Split(keywordDelimiters, StringSplitOptions.RemoveEmptyEntries);
                                 foreach (string item in items)
                                 {
                                     if (item.StartsWith(searchTerm))
@@ -492,9 +492,9 @@ namespace LRDisplay
                     foreach (string searchTerm in adjustedParameters)
                     {
                         localFound = false;
-                        foreach (string synonym in keywordPool)
+                        foreach (string poolKeyword in keywordPool)
                         {
-                            if (synonym.EndsWith(searchTerm))
+                            if (poolKeyword.EndsWith(searchTerm))
                             {
                                 localFound = true;
                                 break;
@@ -502,7 +502,7 @@ namespace LRDisplay
                             else
                             {
                                 // Covers something like 'New Zealand' compared with 'new'
-                                items = synonym.Split(keywordDelimiters, StringSplitOptions.RemoveEmptyEntries);
+                                items = poolKeyword.Split(keywordDelimiters, StringSplitOptions.RemoveEmptyEntries);
                                 foreach (string item in items)
                                 {
                                     if (item.EndsWith(searchTerm))
@@ -529,9 +529,9 @@ namespace LRDisplay
                     foreach (string searchTerm in adjustedParameters)
                     {
                         localFound = false;
-                        foreach (string synonym in keywordPool)
+                        foreach (string poolKeyword in keywordPool)
                         {
-                            if (synonym.Contains(searchTerm))
+                            if (poolKeyword.Contains(searchTerm))
                             {
                                 localFound = true;
                                 break;
@@ -549,11 +549,11 @@ namespace LRDisplay
                     foreach (string searchTerm in adjustedParameters)
                     {
                         localFound = false;
-                        foreach (string synonym in keywordPool)
+                        foreach (string poolKeyword in keywordPool)
                         {
                             // In this mode an exact equality is needed, so "zea" no longer matches
                             // "new zealand".
-                            if (synonym == searchTerm)
+                            if (poolKeyword == searchTerm)
                             {
                                 localFound = true;
                                 break;
@@ -561,7 +561,7 @@ namespace LRDisplay
                             else
                             {
                                 // Covers something like 'New Zealand' compared with 'new'
-                                items = synonym.Split(keywordDelimiters, StringSplitOptions.RemoveEmptyEntries);
+                                items = poolKeyword.Split(keywordDelimiters, StringSplitOptions.RemoveEmptyEntries);
                                 foreach (string item in items)
                                 {
                                     if (item == searchTerm)
@@ -664,10 +664,10 @@ namespace LRDisplay
                     {
                         while (sql_reader.Read())
                         {
-                            DataRow[] keywordRowSynonymked = keywordNames.Select("id = '" + sql_reader["keyword"].ToString() + "'");
+                            DataRow[] synonymKeywordRows = keywordNames.Select("id = '" + sql_reader["keyword"].ToString() + "'");
                             // This assumes every synonym row points at a loaded keyword id. If
                             // none matches, indexing [0] throws IndexOutOfRangeException.
-                            keywordRowSynonymked[0].SetField<bool>("hasSynonyms", true);
+                            synonymKeywordRows[0].SetField<bool>("hasSynonyms", true);
                         }
                     }
                     sql_con.Close();

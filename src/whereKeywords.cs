@@ -39,7 +39,7 @@ namespace LRDisplay
                             sqlCriterion += "from Adobe_images as ai where ai.id_local in (";
                             keywordChecker keywords = new keywordChecker(workingCriterion.value, workingCriterion.operation);
                             // We need to make sure we return more than zero rows, otherwise this will return all pictures that have keywords.
-                            if (keywords.keywordPoolCount() > 0)
+                            if (keywords.adjustedParameterCount() > 0)
                             {
                                 getPicturesWithKeywords();
                                 lastId = "";
