@@ -31,7 +31,7 @@ namespace LRDisplay
         private static DataSet catalogSet = new DataSet();
         private static DataTable catalogData = new DataTable();
         private static int catalogRow = -1;
-        private FileInfo lrcatFile;
+        private FileInfo previewFileInfo;
         private string id_global;
         private string orientation;
         private bool isSmartCollection;
@@ -48,7 +48,7 @@ namespace LRDisplay
             Configuration config = ConfigurationManager.OpenExeConfiguration( ConfigurationUserLevel.PerUserRoamingAndLocal );
             // The backup list is stored beside the per-user settings file, taking its name from
             // the setting in place of "user.config".
-            backupFile = config.FilePath.ToString().Replace( "user.config", Settings.Default.backupPictureListName );
+            backupFile = config.FilePath.Replace( "user.config", Settings.Default.backupPictureListName );
 
             // The "/i" and "/c" modes always read the catalogue, never the backup, and skip the
             // fallback logic below.
@@ -527,7 +527,7 @@ namespace LRDisplay
         }
         public Tuple<Image, String> getNextPicture( Screen currentScreen)
         {
-            this.lrcatFile = null;
+            this.previewFileInfo = null;
             String fileQuality = null;
             // Skips pictures until one has a preview file of "final" or "standard" quality. If no
             // picture qualifies in one pass through the list, null is returned.
@@ -542,7 +542,7 @@ namespace LRDisplay
                 {
                     // Previews live in folders named from the first 1 and first 4 characters of
                     // id_global. For example, "ABCD1234" maps to "A\ABCD\".
-                    this.lrcatFile = this.getLargestFileinDirectory(Settings.Default.LRDataFolder + @"\" + this.id_global.Substring(0, 1) + @"\" + this.id_global.Substring(0, 4) + @"\", this.id_global);
+                    this.previewFileInfo = this.getLargestFileinDirectory(Settings.Default.LRDataFolder + @"\" + this.id_global.Substring(0, 1) + @"\" + this.id_global.Substring(0, 4) + @"\", this.id_global);
                 }
                 catch (Exception e)
                 {
@@ -550,36 +550,36 @@ namespace LRDisplay
                     throw;
                 }
 
-                if (this.lrcatFile != null)
+                if (this.previewFileInfo != null)
                 {
                     try
                     {
-                        fileQuality = previewFile.getFileQuality(this.lrcatFile.FullName);
+                        fileQuality = previewFile.getFileQuality(this.previewFileInfo.FullName);
                         if (fileQuality != "final" && fileQuality != "standard")
                         {
-                            this.lrcatFile = null;
+                            this.previewFileInfo = null;
                         }
                     }
                     catch (IOException e)
                     {
-                        // An IO failure leaves lrcatFile set, so that file is still used.
-                        log.Error("IO Exception while getting file quality for '" + this.lrcatFile.FullName + "'", e);
+                        // An IO failure leaves previewFileInfo set, so that file is still used.
+                        log.Error("IO Exception while getting file quality for '" + this.previewFileInfo.FullName + "'", e);
                     }
                     catch (Exception e)
                     {
-                        log.Error("Non-IO exception while getting file quality for '" + this.lrcatFile.FullName + "'", e);
+                        log.Error("Non-IO exception while getting file quality for '" + this.previewFileInfo.FullName + "'", e);
                         throw;
                     }
                 }
             }
-            while (this.lrcatFile == null && ++picturesTried < catalogData.Rows.Count);
+            while (this.previewFileInfo == null && ++picturesTried < catalogData.Rows.Count);
 
-            if (this.lrcatFile != null)
+            if (this.previewFileInfo != null)
             {
                 MagickImage magickImage = null;
                 try
                 {
-                    magickImage = new MagickImage(previewFile.GetJPG(this.lrcatFile.FullName));
+                    magickImage = new MagickImage(previewFile.GetJPG(this.previewFileInfo.FullName));
                     magickImage.SetProfile(ImageMagick.ColorProfiles.SRGB);
                     try
                     {
@@ -637,7 +637,7 @@ namespace LRDisplay
                     }
                     catch (MagickException)
                     {
-                        log.Error("Couldn't rotate preview file '" + this.lrcatFile.FullName + "'. It's orientation is " + this.orientation.ToString() + ".");
+                        log.Error("Couldn't rotate preview file '" + this.previewFileInfo.FullName + "'. It's orientation is " + this.orientation + ".");
                         return null;
                     }
                     finally
@@ -650,7 +650,7 @@ namespace LRDisplay
                 }
                 catch (MagickException e)
                 {
-                    log.Error("Couldn't access preview file '" + this.lrcatFile.FullName + "' - it will be ignored.", e);
+                    log.Error("Couldn't access preview file '" + this.previewFileInfo.FullName + "' - it will be ignored.", e);
                     return null;
                 }
                 catch (Exception e)
@@ -775,7 +775,6 @@ namespace LRDisplay
             string lensValue = quoteSafe(workingCriterion.value);
             string[] words;
             int noOfWords = 0;
-            string thisWord;
             switch (workingCriterion.operation)
             {
                 case "==":
@@ -801,8 +800,7 @@ namespace LRDisplay
                         noOfWords = words.Length;
                         foreach (string word in words)
                         {
-                            thisWord = word;
-                            sqlText = sqlText + "ln.value like '%" + thisWord + "%' ";
+                            sqlText = sqlText + "ln.value like '%" + word + "%' ";
                             if (noOfWords != 1)
                             {
                                 sqlText = sqlText + "and ";
@@ -815,12 +813,11 @@ namespace LRDisplay
                     {
                         words = lensValue.Split(' ');
                         noOfWords = words.Length;
-                        foreach (string singleWord in words)
+                        foreach (string word in words)
                         {
-                            thisWord = singleWord;
                             // Matches the word as a whole, space-delimited token: in the middle,
                             // at the start, at the end, or as the entire value.
-                            sqlText = sqlText + "(" + "ln.value like '% " + thisWord + " %' or ln.value like '" + thisWord + " %' or ln.value like '% " + thisWord + "' or ln.value = '" + thisWord + "')";
+                            sqlText = sqlText + "(" + "ln.value like '% " + word + " %' or ln.value like '" + word + " %' or ln.value like '% " + word + "' or ln.value = '" + word + "')";
                             if (noOfWords != 1)
                             {
                                 sqlText = sqlText + "and ";
@@ -836,10 +833,9 @@ namespace LRDisplay
                         sqlText = sqlText + "ln.value is null or ";
                         words = lensValue.Split(' ');
                         noOfWords = words.Length;
-                        foreach (string singleWord in words)
+                        foreach (string word in words)
                         {
-                            thisWord = singleWord;
-                            sqlText = sqlText + "not " + "(" + "ln.value like '%" + thisWord + "%')";
+                            sqlText = sqlText + "not " + "(" + "ln.value like '%" + word + "%')";
                             if (noOfWords != 1)
                             {
                                 sqlText = sqlText + "and ";
