@@ -22,26 +22,26 @@ namespace LRDisplay
                     filter = filter + "ip.caption like '%" + value + "%'";
                     break;
                 case "all":
-                    string[] theseCaptions = value.Split(' ');
-                    int theseCaptionsCount = theseCaptions.Length;
-                    foreach (var thisTag in theseCaptions) {
+                    string[] thisCaption = value.Split(' ');
+                    int thisCaptionCount = thisCaption.Length;
+                    foreach (var thisTag in thisCaption) {
                         filter = filter + "ip.caption like '%" + thisTag + "%' ";
-                        if (theseCaptionsCount != 1) {
+                        if (thisCaptionCount != 1) {
                             filter = filter + "and ";
-                            theseCaptionsCount--;
+                            thisCaptionCount--;
                         }
                     }
                     break;
                 // Whole-word matching: the term between spaces, at the start, at the end, or as
                 // the whole caption.
                 case "words":
-                    string[] theseCaptions2 = value.Split(' ');
-                    int theseCaptionsCount2 = theseCaptions2.Length;
-                    foreach (var thisTag in theseCaptions2) {
+                    string[] theseCaptions = value.Split(' ');
+                    int theseCaptionsCount = theseCaptions.Length;
+                    foreach (var thisTag in theseCaptions) {
                         filter = filter + "(ip.caption like '% " + thisTag + " %' or ip.caption like '" + thisTag + " %' or ip.caption like '% " + thisTag + "' or ip.caption = '" + thisTag + "')";
-                        if (theseCaptionsCount2 != 1) {
+                        if (theseCaptionsCount != 1) {
                             filter = filter + "and ";
-                            theseCaptionsCount2--;
+                            theseCaptionsCount--;
                         }
                     }
                     break;
@@ -61,12 +61,10 @@ namespace LRDisplay
                 // The term may start the caption or follow a space, an ampersand or an opening
                 // bracket.
                 case "beginsWith":
-                    string tempFilter = filter;
-                    filter = tempFilter + "(ip.caption like '" + value + "%') or (ip.caption like '% " + value + "%') or (ip.caption like '%&" + value + "%') or (ip.caption like '%(" + value + "%')";
+                    filter = filter + "(ip.caption like '" + value + "%') or (ip.caption like '% " + value + "%') or (ip.caption like '%&" + value + "%') or (ip.caption like '%(" + value + "%')";
                     break;
                 case "endsWith":
-                    string tempFilter2 = filter;
-                    filter = tempFilter2 + "(ip.caption like '%" + value + "') or (ip.caption like '%" + value + " %') or (ip.caption like '%" + value + "&%') or (ip.caption like '%" + value + ")%')";
+                    filter = filter + "(ip.caption like '%" + value + "') or (ip.caption like '%" + value + " %') or (ip.caption like '%" + value + "&%') or (ip.caption like '%" + value + ")%')";
                     break;
                 case "empty":
                     filter = filter + "ip.caption is null or ip.caption = ''";

@@ -11,7 +11,7 @@ namespace LRDisplay
                 "from Adobe_images ai left join AgHarvestedIptcMetadata ip on ai.id_local = ip.image left join AgInternedIptcCity ct " +
                 "on ip.cityRef = ct.id_local where ";
             string cityValue = workingCriterion.value == null ? null : workingCriterion.value.Replace("'", "''");
-            string[] orTags;
+            string[] cityWords;
             int operationsLeft = 0;
             switch (workingCriterion.operation)
             {
@@ -28,11 +28,11 @@ namespace LRDisplay
                     break;
 
                 case "all":
-                    orTags = cityValue.Split(' ');
-                    operationsLeft = orTags.Length;
-                    foreach (string impKeywords in orTags)
+                    cityWords = cityValue.Split(' ');
+                    operationsLeft = cityWords.Length;
+                    foreach (string cityWord in cityWords)
                     {
-                        sqlCriterion += "ct.value like '%" + impKeywords + "%' ";
+                        sqlCriterion += "ct.value like '%" + cityWord + "%' ";
                         if (operationsLeft != 1)
                         {
                             sqlCriterion += "and ";
@@ -42,9 +42,9 @@ namespace LRDisplay
                     break;
 
                 case "words":
-                    orTags = cityValue.Split(' ');
-                    operationsLeft = orTags.Length;
-                    foreach (string impKeywords in orTags)
+                    cityWords = cityValue.Split(' ');
+                    operationsLeft = cityWords.Length;
+                    foreach (string cityWord in cityWords)
                     {
                         /* Can be 
                          * 1. The end of a sentence:  " <word>"
@@ -53,10 +53,10 @@ namespace LRDisplay
                          * 4. The beginning of a sentence   "<word> "
                          * The last three are the two options above, with a space appended
                          */
-                        sqlCriterion += "(ct.value like '% " + impKeywords + " %' " +
-                                        "or ct.value like '" + impKeywords + " %' " +
-                                        "or ct.value like '% " + impKeywords + "' " +
-                                        "or ct.value = '" + impKeywords + "')";
+                        sqlCriterion += "(ct.value like '% " + cityWord + " %' " +
+                                        "or ct.value like '" + cityWord + " %' " +
+                                        "or ct.value like '% " + cityWord + "' " +
+                                        "or ct.value = '" + cityWord + "')";
                         if (operationsLeft != 1)
                         {
                             sqlCriterion += "and ";
@@ -67,11 +67,11 @@ namespace LRDisplay
 
                 case "noneOf":
                     sqlCriterion += "ct.value is null or ";
-                    orTags = cityValue.Split(' ');
-                    operationsLeft = orTags.Length;
-                    foreach (string impKeywords in orTags)
+                    cityWords = cityValue.Split(' ');
+                    operationsLeft = cityWords.Length;
+                    foreach (string cityWord in cityWords)
                     {
-                        sqlCriterion += "not (ct.value like '%" + impKeywords + "%')";
+                        sqlCriterion += "not (ct.value like '%" + cityWord + "%')";
                         if (operationsLeft != 1)
                         {
                             sqlCriterion += "and ";

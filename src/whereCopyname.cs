@@ -22,8 +22,6 @@ namespace LRDisplay
                 "Adobe_images ai where ";
             string[] parameters;
             int itemNumber = 0;
-            string criteria;
-            string parameter;
             // Quotes are doubled before any text is added to the SQL below.
             string value = escapeValue(workingCriterion.value);
             // An unknown operation leaves the SQL ending in "where ".
@@ -37,9 +35,8 @@ namespace LRDisplay
                     // between terms.
                     parameters = value.Split(' ');
                     itemNumber = parameters.Length;
-                    foreach (string x in parameters)
+                    foreach (string parameter in parameters)
                     {
-                        parameter = x;
                         sql = sql + "ai.copyName like '%" + parameter + "%' ";
                         if (itemNumber != 1)
                         {
@@ -54,10 +51,9 @@ namespace LRDisplay
                     sql = sql + "ai.copyName is null or ";
                     parameters = value.Split(' ');
                     itemNumber = parameters.Length;
-                    foreach (string x in parameters)
+                    foreach (string parameter in parameters)
                     {
-                        criteria = x;
-                        sql = sql + "not (ai.copyName like '%" + criteria + "%')";
+                        sql = sql + "not (ai.copyName like '%" + parameter + "%')";
                         if (itemNumber != 1)
                         {
                             sql = sql + "and ";

@@ -23,12 +23,12 @@ namespace LRDisplay
                 // Split.
                 case "all":
                     string[] theseFilenames = value.Split(' ');
-                    int theseFilesnamesCount = theseFilenames.Length;
+                    int theseFilenamesCount = theseFilenames.Length;
                     foreach (var thisTag in theseFilenames) {
                         filter = filter + "lf.idx_filename like '%" + thisTag + "%' ";
-                        if (theseFilesnamesCount != 1) {
+                        if (theseFilenamesCount != 1) {
                             filter = filter + "and ";
-                            theseFilesnamesCount--;
+                            theseFilenamesCount--;
                         }
                     }
                     break;
@@ -37,12 +37,12 @@ namespace LRDisplay
                 case "noneOf":
                     filter = filter + "lf.idx_filename is null or ";
                     string[] thoseFilenames = value.Split(' ');
-                    int thoseFilesnamesCount = thoseFilenames.Length;
+                    int thoseFilenamesCount = thoseFilenames.Length;
                     foreach (var thisTag in thoseFilenames) {
                         filter = filter + "not (lf.idx_filename like '%" + thisTag + "%')";
-                        if (thoseFilesnamesCount != 1) {
+                        if (thoseFilenamesCount != 1) {
                             filter = filter + "and ";
-                            thoseFilesnamesCount--;
+                            thoseFilenamesCount--;
                         }
                     }
                     break;

@@ -28,8 +28,6 @@ namespace LRDisplay
             // Shared scratch variables reused by the multi-word cases.
             string[] parameters;
             int itemNumber = 0;
-            string criteria;
-            string parameter;
             // Every operation goes through this escaped value, so a quote in user text cannot
             // close the SQL literal.
             string value = escapeValue(workingCriterion.value);
@@ -52,9 +50,8 @@ namespace LRDisplay
                     // '%%' matches any non-null value.
                     parameters = value.Split(' ');
                     itemNumber = parameters.Length;
-                    foreach (string x in parameters)
+                    foreach (string parameter in parameters)
                     {
-                        parameter = x;
                         // itemNumber counts down so that "and" goes between words and not after
                         // the last one. For example, "a b" gives like '%a%' and like '%b%'.
                         sql = sql + "st.value like '%" + parameter + "%' ";
@@ -68,9 +65,8 @@ namespace LRDisplay
                 case "words":
                     parameters = value.Split(' ');
                     itemNumber = parameters.Length;
-                    foreach (string x in parameters)
+                    foreach (string parameter in parameters)
                     {
-                        parameter = x;
                         // These four patterns match the word as a whole space-separated token: in
                         // the middle, at the start, at the end, or as the entire value.
                         sql = sql + "(" + "st.value like '% " + parameter + " %' or st.value like '" + parameter +
@@ -88,10 +84,9 @@ namespace LRDisplay
                     sql = sql + "st.value is null or ";
                     parameters = value.Split(' ');
                     itemNumber = parameters.Length;
-                    foreach (string x in parameters)
+                    foreach (string parameter in parameters)
                     {
-                        criteria = x;
-                        sql = sql + "not (" + "st.value like '%" + criteria + "%')";
+                        sql = sql + "not (" + "st.value like '%" + parameter + "%')";
                         if (itemNumber != 1)
                         {
                             sql = sql + "and ";
