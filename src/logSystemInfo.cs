@@ -131,7 +131,6 @@ namespace LRDisplay
                     result.AppendFormat("#{0}-'{1}'  ", devId, d.DeviceString);
                 }
                 d.cb = Marshal.SizeOf(d);
-                d.cb = Marshal.SizeOf(d);
             }
 
             return result.ToString();

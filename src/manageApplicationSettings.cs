@@ -159,7 +159,7 @@ namespace LRDisplay
                 pictureList pictures = new pictureList("/i");
                 if (pictures.isEmpty() || pictures.isLocked())
                 {
-                    log.Error("Couldn't generate SQLiteBackupCallback picture list while initialising Application settings.  Catalogue was empty or locked.");
+                    log.Error("Couldn't generate backup picture list while initialising Application settings.  Catalogue was empty or locked.");
                     Properties.Settings.Default.StandbyCatalogAvailable = false;
                 }
                 else
@@ -170,7 +170,7 @@ namespace LRDisplay
             }
             catch (SQLiteException)
             {
-                log.Error("Couldn't generate SQLiteBackupCallback picture list while initialising Application settings");
+                log.Error("Couldn't generate backup picture list while initialising Application settings");
                 Properties.Settings.Default.StandbyCatalogAvailable = false;
             }
             Properties.Settings.Default.Save();
@@ -357,7 +357,7 @@ namespace LRDisplay
                     pictureList pictures = new pictureList("/i");
                     if (pictures.isEmpty() || pictures.isLocked())
                     {
-                        log.Error("Couldn't generate SQLiteBackupCallback picture list while initialising Application settings.  Catalogue was empty or locked.");
+                        log.Error("Couldn't generate backup picture list while initialising Application settings.  Catalogue was empty or locked.");
                         Properties.Settings.Default.StandbyCatalogAvailable = false;
                     }
                     else
@@ -368,7 +368,7 @@ namespace LRDisplay
                 }
                 catch (SQLiteException)
                 {
-                    log.Error("Couldn't generate SQLiteBackupCallback picture list while initialising Application settings");
+                    log.Error("Couldn't generate backup picture list while initialising Application settings");
                     Properties.Settings.Default.StandbyCatalogAvailable = false;
                 }
 
