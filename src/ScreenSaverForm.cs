@@ -382,7 +382,7 @@ namespace LRDisplay
                                 // The block width becomes the widest line. The height is the first
                                 // line's height times the line count, which assumes every line
                                 // measures the same height.
-                                textSize = e.Graphics.MeasureString(captionlines[0].ToString(),
+                                textSize = e.Graphics.MeasureString(captionlines[0],
                                     Settings.Default.captionFont);
                                 foreach (string captionLineToMeasure in captionlines)
                                 {

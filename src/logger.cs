@@ -20,7 +20,7 @@ namespace LRDisplay
             StringBuilder logFilename = new StringBuilder();
             // The config path ends in a version folder; the loop below strips characters back to
             // the last directory separator so the log sits one folder up.
-            logFilename.Append(appConfig.FilePath.ToString().Replace(Path.DirectorySeparatorChar + "user.config", ""));
+            logFilename.Append(appConfig.FilePath.Replace(Path.DirectorySeparatorChar + "user.config", ""));
 
             // Find the directory separator of the end of the path
             for (int pathPointer = logFilename.Length - 1; pathPointer > 0; pathPointer -= 1)

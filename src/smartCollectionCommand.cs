@@ -23,7 +23,7 @@ namespace LRDisplay
                 */
                 return ""; 
             }
-            return Resources.SQLtemplate.ToString().Replace("#####", criteriaSQL);
+            return Resources.SQLtemplate.Replace("#####", criteriaSQL);
         }
 
         private static string buildCriteriaSQL(string smartCriteria)
@@ -298,8 +298,8 @@ namespace LRDisplay
                         {
                             if (workingSQLPart.LastIndexOf("where", System.StringComparison.CurrentCulture) > -1)
                             {
-                                string quotedSQLPart = workingSQLPart.Substring(0, workingSQLPart.LastIndexOf("where", System.StringComparison.CurrentCulture) + 6) + "not(" + workingSQLPart.Substring(workingSQLPart.LastIndexOf("where", System.StringComparison.CurrentCulture) + 6) + ")";
-                                whereString = whereString + quotedSQLPart;
+                                string negatedSQLPart = workingSQLPart.Substring(0, workingSQLPart.LastIndexOf("where", System.StringComparison.CurrentCulture) + 6) + "not(" + workingSQLPart.Substring(workingSQLPart.LastIndexOf("where", System.StringComparison.CurrentCulture) + 6) + ")";
+                                whereString = whereString + negatedSQLPart;
                             }
                             else
                             {
@@ -317,8 +317,8 @@ namespace LRDisplay
                         {
                             if (workingSQLPart.LastIndexOf("where", System.StringComparison.CurrentCulture) > -1)
                             {
-                                string quotedSQLPart = workingSQLPart.Substring(0, workingSQLPart.LastIndexOf("where", System.StringComparison.CurrentCulture) + 6) + "not(" + workingSQLPart.Substring(workingSQLPart.LastIndexOf("where", System.StringComparison.CurrentCulture) + 6) + ")";
-                                whereString = whereString + quotedSQLPart + " intersect ";
+                                string negatedSQLPart = workingSQLPart.Substring(0, workingSQLPart.LastIndexOf("where", System.StringComparison.CurrentCulture) + 6) + "not(" + workingSQLPart.Substring(workingSQLPart.LastIndexOf("where", System.StringComparison.CurrentCulture) + 6) + ")";
+                                whereString = whereString + negatedSQLPart + " intersect ";
                             }
                             else
                             {
