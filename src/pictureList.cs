@@ -375,8 +375,7 @@ namespace LRDisplay
                             string smartCollectionCriteria = (string)sql_cmd.ExecuteScalar();
                             sql_cmd.Parameters.Clear();
                             smartCollectionCommand smartCollection = new smartCollectionCommand();
-                            string commandText = smartCollection.getCommandText(smartCollectionCriteria);
-                            return commandText;
+                            return smartCollection.getCommandText(smartCollectionCriteria);
                         }
                         catch (SQLiteException e)
                         {
@@ -632,8 +631,7 @@ namespace LRDisplay
                         }
                         caption newCaption = new caption(pictureForDisplay);
                         // The bitmap is created before the finally block disposes magickImage.
-                        Tuple<Image, String> returnValue = new Tuple<Image, String>(magickImage.ToBitmap(ImageFormat.Jpeg), newCaption.captionString);
-                        return returnValue;
+                        return new Tuple<Image, String>(magickImage.ToBitmap(ImageFormat.Jpeg), newCaption.captionString);
                     }
                     catch (MagickException)
                     {
